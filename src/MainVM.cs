@@ -18,7 +18,6 @@ using VelocityX.Class.Device_Data;
 using VelocityX.Class.Dram;
 using VelocityX.Pages;
 using VelocityX.SMBus;
-using Library_VelocityX.Class.Device_Data;
 
 namespace VelocityX;
 

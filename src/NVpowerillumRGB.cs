@@ -4,7 +4,6 @@ using System.Linq;       // Enumerable
 using System.Reflection; // Assembly
 using System.Runtime.CompilerServices;
 using Microsoft.Win32; // Registry
-using VelocityX.Properties;
 
 namespace VelocityX
 {

@@ -5,7 +5,7 @@ using System.Windows.Media;
 using System.ComponentModel;
 using System.Security.Principal;
 using System.Runtime.CompilerServices;
-using VelocityX.Properties;
+using CommunityToolkit.Mvvm.Input;
 
 namespace VelocityX
 {
@@ -276,7 +276,7 @@ namespace VelocityX
         public ViewModel()
         {
             // canExecute is never changed in the shown code, so the command stays enabled.
-            HiButtonCommand = new RelayCommand(new Action<object>(ShowMessage), param => canExecute);
+            HiButtonCommand = new RelayCommand<object>(new Action<object>(ShowMessage), param => canExecute);
         }
 
 

@@ -4,7 +4,6 @@ using Microsoft.Win32;
 using System.Windows;
 using VelocityX.Class;
 using static System.Net.Mime.MediaTypeNames;
-using VelocityX.Properties;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Windows.Media;

@@ -10,7 +10,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using VelocityX.Class;
-using VelocityX.Properties;
 
 namespace VelocityX.Pages
 {

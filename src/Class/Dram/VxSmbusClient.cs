@@ -176,6 +176,39 @@ public sealed class VxSmbusClient : IDisposable
         return Do(ref t);
     }
 
+    public unsafe bool WriteWordData(byte addr, byte cmd, ushort value)
+    {
+        Transfer t = new()
+        {
+            Address = addr,
+            Protocol = ProtoWordData,
+            Read = 0,
+            Command = cmd,
+        };
+        t.Data[0] = (byte)value;
+        t.Data[1] = (byte)(value >> 8);
+
+        return Do(ref t);
+    }
+
+    public unsafe bool WriteBlockData(byte addr, byte cmd, ReadOnlySpan<byte> data)
+    {
+        Transfer t = new()
+        {
+            Address = addr,
+            Protocol = ProtoBlockData,
+            Read = 0,
+            Command = cmd,
+            Length = (byte)data.Length,
+        };
+        for (var i = 0; i < data.Length; i++)
+        {
+            t.Data[i] = data[i];
+        }
+
+        return Do(ref t);
+    }
+
     public void Dispose()
     {
         // Does not release a lock still held.

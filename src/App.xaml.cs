@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace VelocityX
+{
+    public partial class App : Application
+    {
+    }
+}

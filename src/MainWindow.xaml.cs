@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace VelocityX
+{
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System.Text;
+using VelocityX.Class;
+using Xunit;
+
+namespace VelocityX.Tests;
+
+public class DiskInfoHelperTests
+{
+    static void Put(byte[] buffer, int offset, string text) => Encoding.ASCII.GetBytes(text).CopyTo(buffer, offset);
+
+    [Fact]
+    public void IdentifyBufferGivesModelSerialFirmwareAndVersion()
+    {
+        var id = new byte[4096];
+        id[0] = 0x4B; id[1] = 0x15;                 // PCI vendor 0x154B
+        Put(id, 4, "SN0001");
+        Put(id, 24, "VX NVMe 2TB");
+        Put(id, 64, "FW1.2");
+        id[80] = 0x00; id[81] = 0x04; id[82] = 0x01; // version 1.4.0
+        id[266] = 0x5D; id[267] = 0x01;             // 349 K warning threshold
+
+        var drive = DiskInfoHelper.ParseDriveIDdata(id, false);
+
+        Assert.Equal("SN0001", drive.SerialNumber);
+        Assert.Equal("VX NVMe 2TB", drive.ModelNumber);
+        Assert.Equal("FW1.2", drive.FirmwareRevision);
+        Assert.Equal("1.4.0", drive.Version);
+        Assert.Equal("76", drive.WarningCompositeTemperatureThreshold);
+        Assert.Equal("534E30303031" + new string('0', 28), DiskInfoHelper.ParseDriveIDdata(id, true).SerialNumber);
+    }
+
+    [Fact]
+    public void SmartBufferGivesTemperatureAndCounters()
+    {
+        var log = new byte[512];
+        log[0] = 0x04;                  // critical warning bit 2
+        log[1] = 0x41; log[2] = 0x01;   // 321 K
+        log[3] = 100;                   // available spare
+        log[5] = 3;                     // percentage used
+        log[128] = 0x10; log[129] = 0x27; // 10000 power-on hours
+        log[112] = 42;                  // power cycles
+
+        var smart = DiskInfoHelper.ParseSMARTInfoData(log, false);
+
+        Assert.Equal("48", smart.Temperature);
+        Assert.Equal("100", smart.AvailableSpare);
+        Assert.Equal("3", smart.PercentageUsed);
+        Assert.Equal("10000", smart.PowerOnHours);
+        Assert.Equal("42", smart.PowerCycles);
+        Assert.Equal("", smart.TemperatureSensor1);
+        Assert.Equal("00000141", DiskInfoHelper.ParseSMARTInfoData(log, true).Temperature);
+    }
+
+    [Fact]
+    public void ShortBufferIsRefused()
+    {
+        Assert.ThrowsAny<Exception>(() => DiskInfoHelper.ParseSMARTInfoData(new byte[100], false));
+        Assert.ThrowsAny<Exception>(() => DiskInfoHelper.ParseDriveIDdata(new byte[512], false));
+    }
+}
