@@ -1,0 +1,39 @@
+/*
+ * The small note shown beside a profile button with the profile's saved name. Show makes it
+ * visible; BeginCloseCountdown hides it after a moment unless the pointer is on it.
+ */
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+
+namespace VelocityX.Controls
+{
+    public class ProfileToast : UserControl
+    {
+        public TextBlock tblock_customizedProfileName { get; } = new() { Margin = new Thickness(6, 2, 6, 2) };
+
+        private readonly DispatcherTimer _closeTimer = new() { Interval = TimeSpan.FromMilliseconds(800) };
+
+        public ProfileToast()
+        {
+            Content = new Border { Background = System.Windows.Media.Brushes.White, Child = tblock_customizedProfileName };
+            Visibility = Visibility.Collapsed;
+            IsHitTestVisible = true;
+            _closeTimer.Tick += (_, _) =>
+            {
+                _closeTimer.Stop();
+                if (!IsMouseOver) Visibility = Visibility.Collapsed;
+            };
+            MouseLeave += (_, _) => BeginCloseCountdown();
+        }
+
+        public void Show()
+        {
+            _closeTimer.Stop();
+            IsEnabled = true;
+            Visibility = Visibility.Visible;
+        }
+
+        public void BeginCloseCountdown() => _closeTimer.Start();
+    }
+}
