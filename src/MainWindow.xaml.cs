@@ -1,12 +1,25 @@
 using System.Windows;
+using VelocityX.Class;
+using VelocityX.Model;
 
 namespace VelocityX
 {
     public partial class MainWindow : Window
     {
+        /// <summary>"0" once a profile has been restored or chosen since the window opened.</summary>
+        public string exitcode = string.Empty;
+
         public MainWindow()
         {
             InitializeComponent();
         }
+
+        /// <summary>Hands the selected GPU's fans back to automatic control.</summary>
+        public static void Nvpower_restoreCoolerSettings()
+            => Dlls_Nvidia.Nvpower_restoreCoolerSettings(Statics.TheRadioBtn_InTheKindOfDevice_selected_index);
+
+        /// <summary>Sets the selected GPU's fans to a fixed level in percent.</summary>
+        public static void Nvpower_GPU_SetCoolerLevels(uint level)
+            => Dlls_Nvidia.Nvpower_GPU_SetCoolerLevels(Statics.TheRadioBtn_InTheKindOfDevice_selected_index, level);
     }
 }

@@ -12,5 +12,8 @@ namespace VelocityX
         internal static StringBuilder tempStr = new StringBuilder(50);
 
         internal static nint nvmldevice;
+
+        /// <summary>Polls of the OC scanner since it started.</summary>
+        internal static int TempTime;
     }
 }

@@ -3,8 +3,6 @@ using System.Windows.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using VelocityX.Class;
-using VelocityX.Class.Dlls;
-using VelocityX.Functions;
 using VelocityX.Model;
 
 namespace VelocityX.Pages;
