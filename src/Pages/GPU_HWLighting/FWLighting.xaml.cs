@@ -9,7 +9,7 @@
  * but the toggle then deselect the saved profile, and rubber-band selection is committed with
  * UpdateSharedSelection.
  */
-using Lighting_Model;
+using static VelocityX.Pages.Lighting_Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

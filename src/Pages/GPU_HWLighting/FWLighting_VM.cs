@@ -16,7 +16,7 @@ using VelocityX.Class;
 using VelocityX.Controls;
 using VelocityX.Pages.GPU_SWLightingEditor;
 using VelocityX.Model;
-using static VelocityX.Model.Lighting_Model;
+using static VelocityX.Pages.Lighting_Model;
 
 namespace VelocityX.Pages.GPU_HWLighting
 {

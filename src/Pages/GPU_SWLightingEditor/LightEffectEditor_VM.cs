@@ -14,7 +14,7 @@ using System.Timers;
 using System.Text.Json;
 using CommunityToolkit.Mvvm.Input;
 using VelocityX.Controls;
-using static VelocityX.Lighting_Model;
+using static VelocityX.Pages.Lighting_Model;
 using System.Text.Encodings.Web;
 
 namespace VelocityX.Pages.GPU_SWLightingEditor
