@@ -42,23 +42,21 @@ namespace VelocityX.Pages
             text.Text = value.ToString();
         }
 
-        private int _coreSpeedMax, _memSpeedMax, _coreUsageMax, _memUsageMax, _temperatureMax, _fanSpeedMax, _powerMax, _voltageMax;
-
-        public int CoreSpeedStatus_max { get => _coreSpeedMax; set => _coreSpeedMax = value; }
-        public int CoreSpeedStatus { set => Show("Core clock", value, _coreSpeedMax); }
-        public int MemSpeedStatus_max { get => _memSpeedMax; set => _memSpeedMax = value; }
-        public int MemSpeedStatus { set => Show("Memory clock", value, _memSpeedMax); }
-        public int CoreUsageStatus_max { get => _coreUsageMax; set => _coreUsageMax = value; }
-        public int CoreUsageStatus { set => Show("GPU usage", value, _coreUsageMax); }
-        public int MEMUsageStatus_max { get => _memUsageMax; set => _memUsageMax = value; }
-        public int MEMUsageStatus { set => Show("Memory usage", value, _memUsageMax); }
-        public int CoreTemperatureStatus_max { get => _temperatureMax; set => _temperatureMax = value; }
-        public int CoreTemperatureStatus { set => Show("Temperature", value, _temperatureMax); }
-        public int FanSpeedStatus_max { get => _fanSpeedMax; set => _fanSpeedMax = value; }
-        public int FanSpeedStatus { set => Show("Fan speed", value, _fanSpeedMax); }
-        public int PowerUsageStatus_max { get => _powerMax; set => _powerMax = value; }
-        public int PowerUsageStatus { set => Show("Power", value, _powerMax); }
-        public int CoreVoltageStatus_max { get => _voltageMax; set => _voltageMax = value; }
-        public int CoreVoltageStatus { set => Show("Core voltage", value, _voltageMax); }
+        public int CoreSpeedStatus_max { get; set; }
+        public int CoreSpeedStatus { set => Show("Core clock", value, CoreSpeedStatus_max); }
+        public int MemSpeedStatus_max { get; set; }
+        public int MemSpeedStatus { set => Show("Memory clock", value, MemSpeedStatus_max); }
+        public int CoreUsageStatus_max { get; set; }
+        public int CoreUsageStatus { set => Show("GPU usage", value, CoreUsageStatus_max); }
+        public int MEMUsageStatus_max { get; set; }
+        public int MEMUsageStatus { set => Show("Memory usage", value, MEMUsageStatus_max); }
+        public int CoreTemperatureStatus_max { get; set; }
+        public int CoreTemperatureStatus { set => Show("Temperature", value, CoreTemperatureStatus_max); }
+        public int FanSpeedStatus_max { get; set; }
+        public int FanSpeedStatus { set => Show("Fan speed", value, FanSpeedStatus_max); }
+        public int PowerUsageStatus_max { get; set; }
+        public int PowerUsageStatus { set => Show("Power", value, PowerUsageStatus_max); }
+        public int CoreVoltageStatus_max { get; set; }
+        public int CoreVoltageStatus { set => Show("Core voltage", value, CoreVoltageStatus_max); }
     }
 }
