@@ -6,7 +6,7 @@ namespace VelocityX
 {
     internal class MultiLangs
     {
-        internal ResourceDictionary resStr = new ResourceDictionary();
+        internal static ResourceDictionary resStr = new ResourceDictionary();
 
         internal string DetectedLang = "English";
 

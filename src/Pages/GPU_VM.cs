@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using VelocityX.Class;
 using VelocityX.Model;
+using static VelocityX.Functions;
 
 namespace VelocityX.Pages;
 

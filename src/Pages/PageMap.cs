@@ -20,6 +20,6 @@ public static class PageMap
         { PageId.SSD_Perf, typeof(SSD_Perf) }, 
         { PageId.SSD_Cooler_Perf, typeof(SSD_Cooler_Perf)}, 
         { PageId.SSD_Cooler_Lighting, typeof(SSD_Cooler_Lighting)}, 
-        { PageId.SWLightingEditor, typeof(LightEffectEditor)}, 
+        { PageId.SWLightingEditor, typeof(GPU_SWLightingEditor.LightEffectEditor)}, 
     };
 }

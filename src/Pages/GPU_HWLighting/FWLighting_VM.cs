@@ -140,6 +140,8 @@ namespace VelocityX.Pages.GPU_HWLighting
         public MainVM MainVM { get; }
         public ObservableCollection<LedState> WYSIWYG { get; set; } = new ObservableCollection<LedState>();
         public bool IsLogicActive { get; set; } = true;
+        /// <summary>Keeps the page's LED read-back and firmware-version reads from interleaving on the I2C bus.</summary>
+        public object I2cLock { get; } = new object();
         /// <summary>
         /// Leaves the model, picker and commands null.
         /// </summary>
@@ -350,7 +352,7 @@ namespace VelocityX.Pages.GPU_HWLighting
             ColorPickerVm.SetTargetLedCollection(CurrentFWProfile.LedStates);
             ColorPickerVm.RefreshDisplayBrush();
         }
-        public void HandleEffectChange(bool IsOnlyLoad, FWeffect newEffect = null)
+        public void HandleEffectChange(bool IsOnlyLoad = false, FWeffect newEffect = null)
         {
             IsLogicActive = false;
             var chosenEffect = newEffect ?? SelectedFWEffect;
