@@ -341,11 +341,11 @@ namespace VelocityX.Pages
         /// Selects the first item whose Content string equals input. If nothing matches, the
         /// current selection is left as it is.
         /// </summary>
-        private void Combobox_SelectItemByString(ComboBox myobject, string input)
+        private void Combobox_SelectItemByString(ComboBox myobject, object input)
         {
             foreach (ComboBoxItem Item in myobject.Items)
             {
-                if ((input) == (string)Item.Content)
+                if ((string)input == (string)Item.Content)
                 {
                     myobject.SelectedItem = Item;
                     break;
