@@ -12,6 +12,10 @@ namespace VelocityX
         public MainWindow()
         {
             InitializeComponent();
+            var vm = new MainVM();
+            DataContext = vm;
+            // devicesManager is a field, which a binding cannot reach.
+            listbox_devices.ItemsSource = vm.devicesManager.AllDevices;
         }
 
         /// <summary>Hands the selected GPU's fans back to automatic control.</summary>
