@@ -56,6 +56,8 @@ public class MainVM : ObservableObject
 			// SSD, change the selection without changing the page.
 			if( SetProperty( ref _selectedDevice, value ) && value != null )
 			{
+				// The pages read the device's index within its type from here.
+				Model.Statics.TheRadioBtn_InTheKindOfDevice_selected_index = value.TheDeviceData.DeviceId_inTheSameType;
 				if( value.TheDeviceData.Type == "DRAM" )
 				{
 					Set_AllSWLightingRunningAsHidden();

@@ -61,6 +61,8 @@ namespace VelocityX.Class
         [DllImport(NVpowerDll)] public static extern int Nvpower_I2CWriteEx_many(int gpu, int speed, int deviceAddress, byte register, byte[] data, int length);
         [DllImport(NVpowerDll)] public static extern int Nvpower_I2CReadEx_many(int gpu, int speed, int deviceAddress, byte register, [Out] byte[] data, int length);
 
+        [DllImport(NvmlDll)] public static extern int nvmlInit_v2();
+        [DllImport(NvmlDll)] public static extern int nvmlDeviceGetHandleByIndex_v2(uint index, out nint device);
         [DllImport(NvmlDll)] public static extern int nvmlDeviceGetPowerUsage(nint device, out uint milliwatts);
         [DllImport(NvmlDll)] public static extern int nvmlDeviceGetPowerManagementDefaultLimit(nint device, out uint milliwatts);
     }

@@ -1107,6 +1107,9 @@ namespace VelocityX.Pages
             points[5] = new Point(277, 264);
             try
             {
+                // The power readings go through the card's handle in the GPU management library.
+                Dlls_Nvidia.nvmlInit_v2();
+                if (Dlls_Nvidia.nvmlDeviceGetHandleByIndex_v2((uint)nv_device_ID, out nint nvml) == 0) Model.Statics.NVMLptr = nvml;
                 result = Dlls_Nvidia.nvmlDeviceGetPowerManagementDefaultLimit(Model.Statics.NVMLptr, out uint _defaultpower);
                 result = Dlls_Nvidia.Nvpower_GPU_ClientPowerPoliciesGetInfoStatus(nv_device_ID, out _, out _, out uint powerMax, out uint _powerlimitL);
                 // Integer arithmetic throughout: a default limit of 250000 and a powerMax of

@@ -45,7 +45,8 @@ public partial class DeviceManagerService
 
         var storageIds = PciIds("SCSIAdapter");
         int ssd = 0;
-        foreach (var drive in new DiskInfoHelper().Drives())
+        // Only NVMe drives, counted as SSD_Perf counts them.
+        foreach (var drive in new DiskInfoHelper().Drives().Where(d => d.Descriptor.BusType == DiskInfoHelper.STORAGE_BUS_TYPE.NVMe))
         {
             string vid = Hex(drive.DriveID.PciVendorId), svid = Hex(drive.DriveID.PciSubsystemVendorId);
             devices.Add(new DeviceData
