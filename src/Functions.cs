@@ -12,10 +12,10 @@ namespace VelocityX
 {
     public static class Functions
     {
-        /// <summary>PreviewTextInput filter: lets digits, signs and the decimal point through.</summary>
+        /// <summary>PreviewTextInput filter: lets digits alone through.</summary>
         public static void CheckIsNumeric(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = !e.Text.All(c => char.IsDigit(c) || c is '+' or '-' or '.');
+            e.Handled = !e.Text.All(char.IsDigit);
         }
 
         /// <summary>Runs a command without a window, in the given working folder.</summary>

@@ -14,28 +14,25 @@ namespace VelocityX.Controls
 
         private readonly TextBox textbox_profileName = new() { Width = 160, Margin = new Thickness(0, 0, 0, 4) };
 
-        /// <summary>The slots offered, numbered from FirstProfileID.</summary>
-        public int ProfileCount { get; set; } = 5;
-        public int FirstProfileID { get; set; } = 1;
+        /// <summary>The slots offered, numbered from FirstProfileID; the content is built once, in the constructor.</summary>
+        public int ProfileCount { get; } = 5;
+        public int FirstProfileID { get; } = 1;
 
         public ProfileSaveSelector()
         {
-            Loaded += (_, _) =>
+            var panel = new StackPanel { Margin = new Thickness(6), Background = System.Windows.Media.Brushes.White };
+            panel.Children.Add(textbox_profileName);
+            for (int i = FirstProfileID; i < FirstProfileID + ProfileCount; i++)
             {
-                var panel = new StackPanel { Margin = new Thickness(6), Background = System.Windows.Media.Brushes.White };
-                panel.Children.Add(textbox_profileName);
-                for (int i = FirstProfileID; i < FirstProfileID + ProfileCount; i++)
-                {
-                    int id = i;
-                    var slot = new Button { Content = id.ToString(), Margin = new Thickness(0, 0, 0, 2) };
-                    slot.Click += (_, _) => Save_Click?.Invoke(this, new CustomEventArgs { ProfileID = id, CustomizedProfileName = textbox_profileName.Text });
-                    panel.Children.Add(slot);
-                }
-                var cancel = new Button { Content = "Cancel" };
-                cancel.Click += (_, _) => Cancel_Click?.Invoke(this, EventArgs.Empty);
-                panel.Children.Add(cancel);
-                Content = panel;
-            };
+                int id = i;
+                var slot = new Button { Content = id.ToString(), Margin = new Thickness(0, 0, 0, 2) };
+                slot.Click += (_, _) => Save_Click?.Invoke(this, new CustomEventArgs { ProfileID = id, CustomizedProfileName = textbox_profileName.Text });
+                panel.Children.Add(slot);
+            }
+            var cancel = new Button { Content = "Cancel" };
+            cancel.Click += (_, _) => Cancel_Click?.Invoke(this, EventArgs.Empty);
+            panel.Children.Add(cancel);
+            Content = panel;
         }
     }
 }

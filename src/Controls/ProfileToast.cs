@@ -1,6 +1,7 @@
 /*
  * The small note shown beside a profile button with the profile's saved name. Show makes it
- * visible; BeginCloseCountdown hides it after a moment unless the pointer is on it.
+ * visible; BeginCloseCountdown hides it after a moment unless the pointer is on it. Like the
+ * pages' toast borders it is hidden while disabled. Its delete button raises DeleteProfile_Click.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -10,14 +11,22 @@ namespace VelocityX.Controls
 {
     public class ProfileToast : UserControl
     {
+        public event EventHandler DeleteProfile_Click;
+
         public TextBlock tblock_customizedProfileName { get; } = new() { Margin = new Thickness(6, 2, 6, 2) };
 
         private readonly DispatcherTimer _closeTimer = new() { Interval = TimeSpan.FromMilliseconds(800) };
 
         public ProfileToast()
         {
-            Content = new Border { Background = System.Windows.Media.Brushes.White, Child = tblock_customizedProfileName };
+            var delete = new Button { Content = "Delete", Margin = new Thickness(2) };
+            delete.Click += (_, _) => DeleteProfile_Click?.Invoke(this, EventArgs.Empty);
+            var panel = new StackPanel { Orientation = Orientation.Horizontal };
+            panel.Children.Add(tblock_customizedProfileName);
+            panel.Children.Add(delete);
+            Content = new Border { Background = System.Windows.Media.Brushes.White, Child = panel };
             Visibility = Visibility.Collapsed;
+            IsEnabledChanged += (_, _) => { if (!IsEnabled) Visibility = Visibility.Collapsed; };
             IsHitTestVisible = true;
             _closeTimer.Tick += (_, _) =>
             {

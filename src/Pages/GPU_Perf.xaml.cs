@@ -604,6 +604,8 @@ namespace VelocityX.Pages
         private void CheckIsNumeric(object sender, TextCompositionEventArgs e)
         {
             Functions.CheckIsNumeric(sender, e);
+            // The clock offsets take a sign as well.
+            if (e.Text is "+" or "-") e.Handled = false;
         }
 
         private void textbox_OC_value_GotFocus(object sender, RoutedEventArgs e)
