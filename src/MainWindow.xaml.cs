@@ -6,8 +6,8 @@ namespace VelocityX
 {
     public partial class MainWindow : Window
     {
-        /// <summary>"0" once a profile has been restored or chosen since the window opened.</summary>
-        public string exitcode = string.Empty;
+        /// <summary>While "0", GPU_Perf restores the last chosen profile when it loads; it starts so.</summary>
+        public string exitcode = "0";
 
         public MainWindow()
         {

@@ -33,7 +33,7 @@ namespace VelocityX.Class
         [DllImport(NVpowerDll)] public static extern int Nvpower_GPU_SetCoreClockDelta(int gpu, int deltaKHz);
         [DllImport(NVpowerDll)] public static extern int Nvpower_GPU_SetMemoryClockDelta(int gpu, int deltaKHz);
 
-        /// <summary>Power limits in mW.</summary>
+        /// <summary>Power limits in percent × 1000 of the default limit.</summary>
         [DllImport(NVpowerDll)] public static extern int Nvpower_GPU_ClientPowerPoliciesGetInfoStatus(int gpu, out uint defaultLimit, out uint minLimit, out uint maxLimit, out uint currentLimit);
         [DllImport(NVpowerDll)] public static extern int Nvpower_GPU_SetPowerCap(int gpu, uint limit);
         /// <summary>Sets the frame-rate limit (0 for none) and reports the limits in force.</summary>

@@ -1,7 +1,8 @@
 /*
  * The fan curve window that GPU_Perf opens: the five points of GPU_Perf.points (chart pixels,
  * Y upward, 3 pixels a degree and a percent) as dots that can be dragged, the line through them,
- * and GPU_Perf.temperatures, the fan level for each whole degree that curve mode 3 writes.
+ * and GPU_Perf.temperatures, the fan level for each whole degree that curve mode 3 writes. Its
+ * button puts the fan in that mode.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -38,7 +39,13 @@ namespace VelocityX.Pages
                 _dots[i] = dot;
                 _chart.Children.Add(dot);
             }
-            Content = new Border { Margin = new Thickness(10), Child = _chart };
+            // Curve mode: the page's tick then sends GPU_Perf.temperatures.
+            var useCurve = new Button { Content = "Use this curve", Margin = new Thickness(0, 6, 0, 0) };
+            useCurve.Click += (s, e) => _gpuVM.FanControlMode = 3;
+            var panel = new StackPanel { Margin = new Thickness(10) };
+            panel.Children.Add(_chart);
+            panel.Children.Add(useCurve);
+            Content = panel;
             ExportFromCenterPointToRecDot();
             DrawTheLinebetweenRectDots(new Pen(gpuVM.Rec_Dot_Color, 1.5));
             ExportPolylineToArray();
