@@ -772,9 +772,8 @@ namespace VelocityX.Pages
             
             if (Isinitial)
             {
-                // Index 4 is the position that the index = mode − 2 rule in radiobtn_profile_Click
-                // assigns to mode 0x06.
-                if (combobox_ledeffects.SelectedIndex == 0x04)
+                // Static's position in the combo, which lists LightingEffects in order.
+                if (combobox_ledeffects.SelectedIndex == Array.FindIndex(Projects.CurProject.LightingEffects, le => le.Name == "Static"))
                 {
                     for (int i = 0; i < Projects.CurProject.StaticLEDmount; i++)
                     {
@@ -1120,14 +1119,16 @@ namespace VelocityX.Pages
                 // Pushes the last loaded colour into the picker; in static mode that is the final
                 // zone's colour.
                 ColorSyncToUI(_tempR, _tempG, _tempB);
-                // The combo index is taken as mode − 2, so mode 5 gives index 3. If that item is
-                // already selected, the next index is selected first so that SelectionChanged
-                // still runs and sends the loaded profile.
-                if (combobox_ledeffects.SelectedIndex == Convert.ToInt32(_seleffect) - 2)
+                // The combo lists the effects in their order in LightingEffects, so the index is
+                // the position of the effect with this mode (mode 5, Flash, gives index 2). If that
+                // item is already selected, the next index is selected first so that
+                // SelectionChanged still runs and sends the loaded profile.
+                int _effectIndex = Array.FindIndex(Projects.CurProject.LightingEffects, le => le.MCUeffectMode == Convert.ToInt32(_seleffect));
+                if (combobox_ledeffects.SelectedIndex == _effectIndex)
                 {
-                    combobox_ledeffects.SelectedIndex = Convert.ToInt32(_seleffect) - 2 + 1;
+                    combobox_ledeffects.SelectedIndex = _effectIndex + 1;
                 }
-                combobox_ledeffects.SelectedIndex = Convert.ToInt32(_seleffect) - 2;
+                combobox_ledeffects.SelectedIndex = _effectIndex;
             }
             catch { }
         }

@@ -1,10 +1,12 @@
 /*
  * Stand-in for the XamlAnimatedGif package, which the registry does not serve: only what
- * VelocityX uses. SourceUri shows the image (a GIF shows its first frame, with no animation) and
- * raises AnimationStarted, then AnimationCompleted, on the Image.
+ * VelocityX uses. SourceUri plays the GIF's frames on the Image (each frame drawn over the last,
+ * for its own delay) as many times as RepeatBehavior says, forever when it is unset. It raises
+ * AnimationStarted when the play begins and AnimationCompleted when it ends.
  */
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Markup;
@@ -53,10 +55,41 @@ namespace XamlAnimatedGif
         private static void SourceUriChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is not Image image) return;
-            image.Source = e.NewValue is Uri uri ? new BitmapImage(uri) : null;
-            if (image.Source == null) return;
+            image.BeginAnimation(Image.SourceProperty, null);
+            image.Source = null;
+            if (e.NewValue is not Uri uri) return;
+            if (!uri.IsAbsoluteUri) uri = new Uri(new Uri("pack://application:,,,"), uri);
+            var frames = BitmapDecoder.Create(uri, BitmapCreateOptions.None, BitmapCacheOption.OnLoad).Frames;
+            int width = frames[0].PixelWidth, height = frames[0].PixelHeight;
+            var repeat = GetRepeatBehavior(image);
+            var animation = new ObjectAnimationUsingKeyFrames { RepeatBehavior = repeat == default ? RepeatBehavior.Forever : repeat };
+            BitmapSource composite = null;
+            var time = TimeSpan.Zero;
+            foreach (var frame in frames)
+            {
+                var visual = new DrawingVisual();
+                using (var dc = visual.RenderOpen())
+                {
+                    if (composite != null) dc.DrawImage(composite, new Rect(0, 0, width, height));
+                    dc.DrawImage(frame, new Rect(Query(frame, "/imgdesc/Left"), Query(frame, "/imgdesc/Top"), frame.PixelWidth, frame.PixelHeight));
+                }
+                var bitmap = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
+                bitmap.Render(visual);
+                bitmap.Freeze();
+                composite = bitmap;
+                animation.KeyFrames.Add(new DiscreteObjectKeyFrame(bitmap, KeyTime.FromTimeSpan(time)));
+                // The delay is in hundredths of a second; 0 is taken as a tenth.
+                int delay = Query(frame, "/grctlext/Delay");
+                time += TimeSpan.FromMilliseconds(delay == 0 ? 100 : delay * 10);
+            }
+            animation.Duration = time;
+            animation.Completed += (_, _) => image.RaiseEvent(new AnimationCompletedEventArgs(image));
+            image.Source = frames[0];
+            image.BeginAnimation(Image.SourceProperty, animation);
             image.RaiseEvent(new AnimationStartedEventArgs(image));
-            image.RaiseEvent(new AnimationCompletedEventArgs(image));
         }
+
+        private static int Query(BitmapFrame frame, string query)
+            => frame.Metadata is BitmapMetadata metadata && metadata.ContainsQuery(query) ? Convert.ToInt32(metadata.GetQuery(query)) : 0;
     }
 }
