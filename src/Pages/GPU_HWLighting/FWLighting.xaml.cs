@@ -726,6 +726,10 @@ namespace VelocityX.Pages.GPU_HWLighting
             }
         }
 
+        /// <summary>The toast sits in the profile's template, so its DataContext is that profile.</summary>
+        private void ProfileToast_DeleteProfile_Click(object sender, EventArgs e)
+            => VM.ProfileDeleteCommand.Execute(((FrameworkElement)sender).DataContext);
+
         private void btn_profileSave_Click(object sender, RoutedEventArgs e)
         {
             popup_saveSelector.IsOpen = true;
@@ -1004,7 +1008,8 @@ namespace VelocityX.Pages.GPU_HWLighting
         }
 
         /// <summary>
-        /// Opens the reset warning; both of its buttons in the XAML only close it.
+        /// Opens the reset warning; both of its buttons close it, and the confirm button also loads
+        /// the default profile through ProfileLoadDefaultCommand.
         /// </summary>
         private void btn_sidebar_reset_Click(object sender, RoutedEventArgs e)
         {
