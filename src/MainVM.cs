@@ -8,6 +8,7 @@
  */
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using H.NotifyIcon.Interop;
 using System.Linq;
 using System.Windows;
@@ -95,6 +96,21 @@ public class MainVM : ObservableObject
 	public MainVM()
 	{
 		devicesManager = new DeviceManagerService( this );
+		// Pages ask for another page by sending its PageId (the lighting editor's Performance tab).
+		WeakReferenceMessenger.Default.Register<PageNavigationMessage>( this, ( r, m ) =>
+		{
+			switch( m.Value )
+			{
+				case PageId.GPU_Perf: NavigateToGPUPerformance(); break;
+				case PageId.GPU_Lighting_5090: case PageId.GPU_Lighting_5070: case PageId.GPU_Lighting_5060:
+				case PageId.GPU_Lighting_4090: case PageId.GPU_Lighting_4070: case PageId.GPU_Lighting_4060:
+					NavigateToHWLightingPage(); break;
+				case PageId.SWLightingEditor: NavigateToSWLightingEditor(); break;
+				case PageId.SSD_Perf: NavigateToSSDInfo(); break;
+				case PageId.SSD_Cooler_Perf: NavigateToSSD_Cooler_Perf(); break;
+				case PageId.SSD_Cooler_Lighting: NavigateToSSD_Cooler_Lighting(); break;
+			}
+		} );
 	}
 
 	private void SelectDevice( DeviceData deviceData )

@@ -107,7 +107,10 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             Hue = h;
             Saturation = s;
             Value = v;
-            DisplayBrush = new SolidColorBrush(Color.FromRgb(color.R, color.G, color.B));
+            // Frozen, as the playback timer's thread may set it while the UI thread binds it.
+            var brush = new SolidColorBrush(Color.FromRgb(color.R, color.G, color.B));
+            brush.Freeze();
+            DisplayBrush = brush;
             OnPropertyChanged(nameof(Hex));
             _isSyncing = false;
         }

@@ -582,6 +582,10 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
 
         private void listbox_frames_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // Del, Dup and the duration act on the frames selected in the list.
+            VM.CurrentSelectedFrames.Clear();
+            foreach (Lighting_Model.Frame frame in listbox_frames.SelectedItems) VM.CurrentSelectedFrames.Add(frame);
+
             // With nothing selected, every flag set further down is left as it was.
             if (listbox_frames.SelectedIndex == -1)
             {
@@ -1121,6 +1125,10 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             }
 
         }
+
+        /// <summary>The toast sits in the profile's template, so its DataContext is that profile.</summary>
+        private void ProfileToast_DeleteProfile_Click(object sender, EventArgs e)
+            => VM.ProfileDeleteCommand.Execute(((FrameworkElement)sender).DataContext);
 
         private void ProfileSaveSelector_Cancel_Click(object sender, EventArgs e)
         {
