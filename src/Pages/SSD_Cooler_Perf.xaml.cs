@@ -178,7 +178,7 @@ namespace VelocityX.Pages
         }
 
         /// <summary>
-        /// Places dots 1 to 4 from tuningTemPoint and fanDuty.
+        /// Places dots 1 to 5 from tuningTemPoint and fanDuty.
         /// </summary>
         private void AdjustUI_RecDot()
         {
@@ -197,6 +197,7 @@ namespace VelocityX.Pages
             this.Rec_dot2.Margin = new Thickness(this.points[2].X, 0, 0, this.points[2].Y);
             this.Rec_dot3.Margin = new Thickness(this.points[3].X, 0, 0, this.points[3].Y);
             this.Rec_dot4.Margin = new Thickness(this.points[4].X, 0, 0, this.points[4].Y);
+            this.Rec_dot5.Margin = new Thickness(this.points[5].X, 0, 0, this.points[5].Y);
         }
 
         private void Perf_TimerTick(object sender, EventArgs e)

@@ -1,6 +1,6 @@
 /*
- * Detects the GPUs (through the vendor GPU library), the SSDs (through DiskInfoHelper) and the
- * DRAM modules (through DramService), records each as a DeviceData in
+ * Detects the GPUs (through the vendor GPU library), the SSDs (through DiskInfoHelper), the SSD
+ * cooler (through HID) and the DRAM modules (through DramService), records each as a DeviceData in
  * DeviceDataService.Instance.Detected_AllDevices and builds a DeviceViewModel for each.
  * DeviceId_inTheSameType counts from 0 within each Type.
  */
@@ -60,6 +60,17 @@ public partial class DeviceManagerService
                 SVID = svid,
                 DID = storageIds.FirstOrDefault(p => p.VID == vid && p.SVID == svid).DID ?? string.Empty,
             });
+        }
+
+        // The SSD cooler (USB HID), after the NVMe drives; MainVM gives it the cooler pages by its IDs.
+        try
+        {
+            if (HID.Get_ProductName(out string cooler))
+                devices.Add(new DeviceData { Type = "SSD", DeviceId_inTheSameType = ssd++, BusType = "USB", Name = cooler, VID = "154B", DID = "F015" });
+        }
+        catch (DllNotFoundException)
+        {
+            // no HID library, no cooler
         }
 
         var dram = DramService.Detect();
