@@ -363,8 +363,9 @@ namespace VelocityX.Pages
 
             int id = 0;
             // Each entry tests one bit of the critical-warning byte, bit 5 down to 0. Example: a
-            // value of 2 marks only "Temperature Exceeded Threshold" as Yes.
-            byte value = Convert.ToByte(driveInfos[target].SmartInfo.CriticalWarning);
+            // value of 2 marks only "Temperature Exceeded Threshold" as Yes. The byte is kept in
+            // hex ("0000000A").
+            byte value = Convert.ToByte(driveInfos[target].SmartInfo.CriticalWarning, 16);
             (string feature, int ShiftNum)[] ListOfTheFeature = [("Persistent Memory Region Read-Only/Unreliable", 5),
                 ("Volatile Memory Backup Device Failed", 4),("All Media in Read-Only Mode", 3),("NVM Subsystem Reliability Degraded", 2),
                         ("Temperature Exceeded Threshold", 1),("Available Spare Capacity Below Threshold", 0)];

@@ -1,13 +1,11 @@
 /*
  * Stand-in for the vendor GPU library, for the tests on Linux: the entry points that the tested
  * code reaches, over emulated cards that the tests add with stub_nvpower_add_gpu. SetupTheTarget
- * answers 0 for a card that exists, the name comes back as added, and the I2C calls keep the
- * bytes written to each card's device address and register and answer reads with them.
+ * answers 0 for a card that exists and the name comes back as added.
  */
-#include <stdint.h>
 #include <string.h>
 
-typedef struct { char name[64]; uint8_t i2c[128][256][64]; } gpu_t;
+typedef struct { char name[64]; } gpu_t;
 
 static gpu_t gpus[4];
 static int gpu_count;
@@ -23,19 +21,5 @@ int Nvpower_GPU_GetFullName(int gpu, char *name, int capacity)
     if (SetupTheTarget(gpu) != 0 || capacity <= 0) return -1;
     strncpy(name, gpus[gpu].name, capacity - 1);
     name[capacity - 1] = 0;
-    return 0;
-}
-
-int Nvpower_I2CWriteEx_many(int gpu, int speed, int address, uint8_t reg, const uint8_t *data, int length)
-{
-    if (SetupTheTarget(gpu) != 0 || address < 0 || address > 127 || length < 0 || length > 64) return -1;
-    memcpy(gpus[gpu].i2c[address][reg], data, length);
-    return 0;
-}
-
-int Nvpower_I2CReadEx_many(int gpu, int speed, int address, uint8_t reg, uint8_t *data, int length)
-{
-    if (SetupTheTarget(gpu) != 0 || address < 0 || address > 127 || length < 0 || length > 64) return -1;
-    memcpy(data, gpus[gpu].i2c[address][reg], length);
     return 0;
 }

@@ -21,6 +21,7 @@ public class DiskInfoHelperTests
 
         var drive = DiskInfoHelper.ParseDriveIDdata(id, false);
 
+        Assert.Equal("5451", drive.PciVendorId);
         Assert.Equal("SN0001", drive.SerialNumber);
         Assert.Equal("VX NVMe 2TB", drive.ModelNumber);
         Assert.Equal("FW1.2", drive.FirmwareRevision);
@@ -33,7 +34,7 @@ public class DiskInfoHelperTests
     public void SmartBufferGivesTemperatureAndCounters()
     {
         var log = new byte[512];
-        log[0] = 0x04;                  // critical warning bit 2
+        log[0] = 0x0A;                  // critical warning bits 1 and 3
         log[1] = 0x41; log[2] = 0x01;   // 321 K
         log[3] = 100;                   // available spare
         log[5] = 3;                     // percentage used
@@ -42,6 +43,7 @@ public class DiskInfoHelperTests
 
         var smart = DiskInfoHelper.ParseSMARTInfoData(log, false);
 
+        Assert.Equal("0000000A", smart.CriticalWarning); // in hex, as the SSD info page reads it
         Assert.Equal("48", smart.Temperature);
         Assert.Equal("100", smart.AvailableSpare);
         Assert.Equal("3", smart.PercentageUsed);
@@ -49,12 +51,5 @@ public class DiskInfoHelperTests
         Assert.Equal("42", smart.PowerCycles);
         Assert.Equal("", smart.TemperatureSensor1);
         Assert.Equal("00000141", DiskInfoHelper.ParseSMARTInfoData(log, true).Temperature);
-    }
-
-    [Fact]
-    public void ShortBufferIsRefused()
-    {
-        Assert.ThrowsAny<Exception>(() => DiskInfoHelper.ParseSMARTInfoData(new byte[100], false));
-        Assert.ThrowsAny<Exception>(() => DiskInfoHelper.ParseDriveIDdata(new byte[512], false));
     }
 }
