@@ -266,12 +266,11 @@ namespace VelocityX.Pages
             }
             // From here on UI events may write to the device.
             Isinitial = true;
-            // Fallback for when the readback failed or selected no item.
+            // Fallback for when the readback failed or selected no item: the default effect's item,
+            // at its position in LightingEffects.
             if (combobox_ledeffects.SelectedItem == null)
             {
-                String select = String.Empty;
-                select = Projects.CurProject.LightingEffects.FirstOrDefault((e) => { return e.MCUeffectMode == Projects.CurProject.DefaultEffect; }).Name.ToString();
-                combobox_ledeffects.SelectedItem = MultiLangs.resStr[select];
+                combobox_ledeffects.SelectedIndex = Array.FindIndex(Projects.CurProject.LightingEffects, (e) => { return e.MCUeffectMode == Projects.CurProject.DefaultEffect; });
             }
             // A SolidColorBrush prints as "#AARRGGBB"; removing the first three characters drops
             // "#" and the alpha pair, so "#FF00FF80" shows "00FF80".

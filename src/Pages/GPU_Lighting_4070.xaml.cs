@@ -299,11 +299,11 @@ namespace VelocityX.Pages
             Isinitial = true;
 
             // Falls back to the default effect when none of the cases above selected an item, for
-            // example when the read failed or reported an unknown mode.
+            // example when the read failed or reported an unknown mode. The combo lists the
+            // effects in LightingEffects order, so the default's position there is its item.
             if (combobox_ledeffects.SelectedItem == null)
             {
-                string _str = Projects.CurProject.LightingEffects.FirstOrDefault(e => e.MCUeffectMode == Projects.CurProject.DefaultEffect).Name;
-                combobox_ledeffects.SelectedItem = MultiLangs.resStr[_str];
+                combobox_ledeffects.SelectedIndex = Array.FindIndex(Projects.CurProject.LightingEffects, e => e.MCUeffectMode == Projects.CurProject.DefaultEffect);
             }
 
 

@@ -261,11 +261,11 @@ namespace VelocityX.Pages
             // From here on, control events write to the hardware.
             Isinitial = true;
 
-            // Fallback used when no readback selected an effect.
+            // Fallback used when no readback selected an effect: the default effect's item, found
+            // by its position in LightingEffects, the order the combo lists them in.
             if (combobox_ledeffects.SelectedItem == null)
             {
-                string _name = Projects.CurProject.LightingEffects.FirstOrDefault(e => e.MCUeffectMode == Projects.CurProject.DefaultEffect).Name;
-                combobox_ledeffects.SelectedItem = (string)MultiLangs.resStr[_name];
+                combobox_ledeffects.SelectedIndex = Array.FindIndex(Projects.CurProject.LightingEffects, e => e.MCUeffectMode == Projects.CurProject.DefaultEffect);
             }
 
             // Color.ToString gives "#AARRGGBB"; removing the first three characters drops the hash
