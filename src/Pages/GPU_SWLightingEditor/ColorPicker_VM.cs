@@ -88,6 +88,7 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             foreach (var led in SelectedLedStates)
             {
                 led.LedColor = Color.FromRgb(color.R, color.G, color.B);
+                led.IsActive = true;
             }
         }
 

@@ -91,7 +91,9 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             _listboxScrollViewer = Functions.FindChild<ScrollViewer>(listbox_frames);
             if (_listboxScrollViewer != null)
             {
+                ExternalScrollBar.ValueChanged -= ExternalScrollBar_ValueChanged;
                 ExternalScrollBar.ValueChanged += ExternalScrollBar_ValueChanged;
+                _listboxScrollViewer.ScrollChanged -= ListboxScrollViewer_ScrollChanged;
                 _listboxScrollViewer.ScrollChanged += ListboxScrollViewer_ScrollChanged;
                 // Brings the scrollbar's range, thumb size and value in line with the list once,
                 // before any ScrollChanged arrives.
