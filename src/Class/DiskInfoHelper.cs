@@ -656,7 +656,7 @@ namespace VelocityX.Class
                 AsymmetricNamespaceAccessCapabilities = "(Binary) " + ExtractDataFromBytesToBinary(data, 343, 343, true),
                 ANAGroupIdentifierMaximum = ExtractDataFromBytes(data, 344, 347, IsGetRaw),
                 NumberofANAGroupIdentifiers = ExtractDataFromBytes(data, 348, 351, IsGetRaw),
-                PersistentEventLogSize = ExtractDataFromBytes(data, 332, 335, IsGetRaw) + " x64 KB",
+                PersistentEventLogSize = ExtractDataFromBytes(data, 352, 355, IsGetRaw) + " x64 KB",
                 DomainIdentifier = ExtractDataFromBytes(data, 356, 357, IsGetRaw),
                 MaxEnduranceGroupCapacity = ExtractDataFromBytes(data, 368, 383, IsGetRaw),
                 SubmissionQueueEntrySize = "(Binary) " + ExtractDataFromBytesToBinary(data, 512, 512, true),
@@ -1309,8 +1309,8 @@ namespace VelocityX.Class
             [FieldOffset(8)] public long StartingOffset;
             [FieldOffset(16)] public long PartitionLength;
             [FieldOffset(24)] public uint PartitionNumber;
-            [FieldOffset(28)] public bool RewritePartition;
-            [FieldOffset(29)] public bool IsServicePartition;
+            [FieldOffset(28)][MarshalAs(UnmanagedType.U1)] public bool RewritePartition;
+            [FieldOffset(29)][MarshalAs(UnmanagedType.U1)] public bool IsServicePartition;
             /// <summary>
             /// Mbr and Gpt overlay the same bytes from offset 32, and PartitionStyle tells which
             /// one holds data.
@@ -1326,8 +1326,8 @@ namespace VelocityX.Class
         public struct PARTITION_INFORMATION_MBR
         {
             public PARTITION_TYPE PartitionType;
-            public bool BootIndicator;
-            public bool RecognizedPartition;
+            [MarshalAs(UnmanagedType.U1)] public bool BootIndicator;
+            [MarshalAs(UnmanagedType.U1)] public bool RecognizedPartition;
             public uint HiddenSectors;
             public Guid PartitionId;
         }

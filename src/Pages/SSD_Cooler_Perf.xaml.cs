@@ -45,6 +45,7 @@ namespace VelocityX.Pages
         private int[] tuningTemPoint = new int[7];
 
         private bool _fanSpdByRPM = false;
+        private int rpmMax = 100;
         private bool _temperatureByF = false;
         private int temMax = 0, temMin = 101;
         private int spdMax = 0, spdMin = 17001;
@@ -217,16 +218,18 @@ namespace VelocityX.Pages
                 // Big-endian 16-bit RPM from bytes 2 and 3, equal to buffer[2] × 256 + buffer[3].
                 // Bytes 0x0B, 0xB8 give 3000.
                 int rpm = int.Parse(buffer[2].ToString("X2") + buffer[3].ToString("X2"), System.Globalization.NumberStyles.HexNumber);
-                // Maximum only grows here, so in percent mode the percentage is relative to the
-                // highest RPM seen since the last unit toggle. With Maximum at 3000, 1234 RPM
-                // shows ceil(41.13) = 42.
-                if (rpm > this.ProgressBar_FANspeedStatus.Maximum)
+                // In RPM mode the bar's Maximum grows with the RPM. In percent mode the bar stays
+                // at 100 and the percentage is relative to the highest RPM seen since the last
+                // toggle to percent (rpmMax). With rpmMax at 3000, 1234 RPM shows ceil(41.13) = 42.
+                if (this._fanSpdByRPM && rpm > this.ProgressBar_FANspeedStatus.Maximum)
                 {
                     this.ProgressBar_FANspeedStatus.Maximum = rpm;
                 }
+                if (rpm > this.rpmMax)
+                    this.rpmMax = rpm;
 
                 if (!_fanSpdByRPM)
-                    this.ProgressBar_FANspeedStatus.Value = Math.Ceiling(rpm * 100 / this.ProgressBar_FANspeedStatus.Maximum);
+                    this.ProgressBar_FANspeedStatus.Value = Math.Ceiling(rpm * 100.0 / this.rpmMax);
                 else
                     this.ProgressBar_FANspeedStatus.Value = rpm;
 
@@ -698,6 +701,7 @@ namespace VelocityX.Pages
             {
                 this._fanSpdByRPM = false;
                 this.ProgressBar_FANspeedStatus.Maximum = 100;
+                this.rpmMax = 100;
                 this.spdMax = 0;
                 this.spdMin = 101;
                 this.textblock_fanspeedunit.Text = "%";
@@ -791,8 +795,8 @@ namespace VelocityX.Pages
         {
             int lastLoc = ((RadioButton)sender).Name.LastIndexOf("_");
             int idx = Convert.ToInt16(((RadioButton)sender).Name[(lastLoc + 1)..]);
-            // targetprofile is set here and read by radiobtn_profile_Click and the delete handler,
-            // so those act on the last profile the mouse entered.
+            // targetprofile is set here and read by the delete handler, so it acts on the last
+            // profile the mouse entered; radiobtn_profile_Click sets it from its sender.
             this.targetprofile = Projects.CurProject.Catalog + Projects.CurProject.ID + idx.ToString();
             try
             {
@@ -827,7 +831,9 @@ namespace VelocityX.Pages
         {
             try
             {
-                // Uses targetprofile from MouseEnter, not sender.
+                // Loads the clicked button's profile, also when the mouse never entered it.
+                int lastLoc = ((RadioButton)sender).Name.LastIndexOf("_");
+                this.targetprofile = Projects.CurProject.Catalog + Projects.CurProject.ID + ((RadioButton)sender).Name[(lastLoc + 1)..];
                 Dll_Win.GetPrivateProfileStringW(this.targetprofile, "Fanstatus", "", Variables.tempStr, 255, GlobalData.INIpath);
                 if (Variables.tempStr.ToString() == "0") // Auto Speed
                 {
@@ -948,7 +954,7 @@ namespace VelocityX.Pages
             //Get Profiles' name of customized
             for (int i = 1; i <= 5; i++)
             {
-                // Leaves targetprofile at profile 5 until the mouse enters a profile button.
+                // Leaves targetprofile at profile 5 until a profile button is entered or clicked.
                 this.targetprofile = Projects.CurProject.Catalog + Projects.CurProject.ID + i.ToString();
                 try
                 {

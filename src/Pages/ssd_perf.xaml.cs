@@ -95,6 +95,11 @@ namespace VelocityX.Pages
                         btn_temp_indicator.SetResourceReference(StyleProperty, "indicator_Hot");
                         progressbar_temperaturecontent.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF0000"));
                     }
+                    else
+                    {
+                        btn_temp_indicator.ClearValue(StyleProperty);
+                        progressbar_temperaturecontent.ClearValue(ForegroundProperty);
+                    }
                     // Marker offset scales the threshold onto the bar, e.g. 200 px * 70 / 100 =
                     // 140 px from the left.
                     double ThresholdPosition = progressbar_temperaturecontent.Width * Threshold / progressbar_temperaturecontent.Maximum;
@@ -419,10 +424,11 @@ namespace VelocityX.Pages
                 (string feature, int ShiftNum)[] ListOfTheFeature;
                 string content;
 
-                // The text after the "(Binary) " prefix is parsed as base 2, e.g. "1000" gives 8,
-                // so TRIM (bit 3) is Yes. More than eight digits throws.
-                value = Convert.ToByte(driveInfos[target].DriveID.OptionalNVMCommandSupport.Replace("(Binary) ", string.Empty),2);
-                ListOfTheFeature = [("TRIM", 3)];
+                // The text after the "(Binary) " prefix is parsed as base 2, e.g. "100" gives 4,
+                // so TRIM (Dataset Management, bit 2) is Yes. Its 16 digits are read as a ushort
+                // and the low byte, which holds bit 2, is kept.
+                value = (byte)Convert.ToUInt16(driveInfos[target].DriveID.OptionalNVMCommandSupport.Replace("(Binary) ", string.Empty),2);
+                ListOfTheFeature = [("TRIM", 2)];
                 foreach (var item in ListOfTheFeature)
                 {
                     content = ((value & (1 << item.ShiftNum)) != 0 ? "Yes" : "No");

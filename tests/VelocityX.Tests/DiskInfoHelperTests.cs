@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using System.Text;
 using VelocityX.Class;
 using Xunit;
@@ -18,6 +19,7 @@ public class DiskInfoHelperTests
         Put(id, 64, "FW1.2");
         id[80] = 0x00; id[81] = 0x04; id[82] = 0x01; // version 1.4.0
         id[266] = 0x5D; id[267] = 0x01;             // 349 K warning threshold
+        id[332] = 9; id[352] = 5;                   // HMB descriptor entry size, persistent event log size
 
         var drive = DiskInfoHelper.ParseDriveIDdata(id, false);
 
@@ -27,6 +29,7 @@ public class DiskInfoHelperTests
         Assert.Equal("FW1.2", drive.FirmwareRevision);
         Assert.Equal("1.4.0", drive.Version);
         Assert.Equal("76", drive.WarningCompositeTemperatureThreshold);
+        Assert.Equal("5 x64 KB", drive.PersistentEventLogSize);
         Assert.Equal("534E30303031" + new string('0', 28), DiskInfoHelper.ParseDriveIDdata(id, true).SerialNumber);
     }
 
@@ -51,5 +54,31 @@ public class DiskInfoHelperTests
         Assert.Equal("42", smart.PowerCycles);
         Assert.Equal("", smart.TemperatureSensor1);
         Assert.Equal("00000141", DiskInfoHelper.ParseSMARTInfoData(log, true).Temperature);
+    }
+
+    [Fact]
+    public void PartitionEntryReadsOneByteFlagsAndMbrFields()
+    {
+        // One 144-byte entry as IOCTL_DISK_GET_DRIVE_LAYOUT_EX lays it out (MBR style).
+        var entry = new byte[144];
+        entry[29] = 1;                                  // IsServicePartition
+        entry[32] = 0x07;                               // NTFS
+        entry[33] = 1; entry[34] = 1;                   // BootIndicator, RecognizedPartition
+        BitConverter.GetBytes(2048u).CopyTo(entry, 36); // HiddenSectors
+        var id = Guid.NewGuid();
+        id.ToByteArray().CopyTo(entry, 40);             // PartitionId
+
+        var ptr = Marshal.AllocHGlobal(entry.Length);
+        Marshal.Copy(entry, 0, ptr, entry.Length);
+        var partition = Marshal.PtrToStructure<DiskInfoHelper.PARTITION_INFORMATION_EX>(ptr);
+        Marshal.FreeHGlobal(ptr);
+
+        Assert.Equal(144, Marshal.SizeOf<DiskInfoHelper.PARTITION_INFORMATION_EX>());
+        Assert.False(partition.RewritePartition);
+        Assert.True(partition.IsServicePartition);
+        Assert.Equal(DiskInfoHelper.PARTITION_TYPE.NTFS, partition.Mbr.PartitionType);
+        Assert.True(partition.Mbr.BootIndicator);
+        Assert.Equal(2048u, partition.Mbr.HiddenSectors);
+        Assert.Equal(id, partition.Mbr.PartitionId);
     }
 }
