@@ -158,7 +158,7 @@ public class MainVM : ObservableObject
 
 	private void NavigateToHWLightingPage()
 	{
-		if( SelectedDevice.HWLightingPageId == PageId.GPU_Lighting_4090 )
+		if( SelectedDevice?.HWLightingPageId == PageId.GPU_Lighting_4090 )
 		{
 			Set_AllSWLightingRunningAsHidden();
 			// Each GPU lighting page receives the device's index among devices of the same type.
@@ -166,14 +166,14 @@ public class MainVM : ObservableObject
 				DeviceId_inTheSameType = SelectedDevice.TheDeviceData.DeviceId_inTheSameType
 			};
 		}
-		else if( SelectedDevice.HWLightingPageId == PageId.GPU_Lighting_4070 )
+		else if( SelectedDevice?.HWLightingPageId == PageId.GPU_Lighting_4070 )
 		{
 			Set_AllSWLightingRunningAsHidden();
 			CurrentPageViewModel = new GPU_Lighting_4070() {
 				DeviceId_inTheSameType = SelectedDevice.TheDeviceData.DeviceId_inTheSameType
 			};
 		}
-		else if( SelectedDevice.HWLightingPageId == PageId.GPU_Lighting_4060 )
+		else if( SelectedDevice?.HWLightingPageId == PageId.GPU_Lighting_4060 )
 		{
 			Set_AllSWLightingRunningAsHidden();
 			CurrentPageViewModel = new GPU_Lighting_4060() {
@@ -225,6 +225,9 @@ public class MainVM : ObservableObject
 			SelectedDevice.LightEffectEditor_VM.IsViewActive = true;
 		}
 
-		CurrentPageViewModel = SelectedDevice.LightEffectEditor_View;
+		if( SelectedDevice != null )
+		{
+			CurrentPageViewModel = SelectedDevice.LightEffectEditor_View;
+		}
 	}
 }
