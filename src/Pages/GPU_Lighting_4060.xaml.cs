@@ -777,6 +777,10 @@ namespace VelocityX.Pages
                     for (int i = 0; i < Projects.CurProject.StaticLEDmount; i++)
                     {
                         Color _c = ((SolidColorBrush)((Border)FindName("Staticbtn_" + Projects.CurProject.Name + "_" + i.ToString())).Background).Color;
+                        // An empty zone shows the translucent white placeholder, so it is sent
+                        // black, as on effect selection.
+                        if (((Image)FindName("StaticAddbtn_" + Projects.CurProject.Name + "_" + i.ToString())).Visibility == Visibility.Visible)
+                            _c = Colors.Black;
                         _tempR = _c.R.ToString();
                         _tempG = _c.G.ToString();
                         _tempB = _c.B.ToString();
@@ -1120,12 +1124,13 @@ namespace VelocityX.Pages
                 ColorSyncToUI(_tempR, _tempG, _tempB);
                 // The combo lists the effects in their order in LightingEffects, so the index is
                 // the position of the effect with this mode (mode 5, Flash, gives index 2). If that
-                // item is already selected, the next index is selected first so that
+                // item is already selected, the next index (the first after the last) is selected
+                // first so that
                 // SelectionChanged still runs and sends the loaded profile.
                 int _effectIndex = Array.FindIndex(Projects.CurProject.LightingEffects, le => le.MCUeffectMode == Convert.ToInt32(_seleffect));
                 if (combobox_ledeffects.SelectedIndex == _effectIndex)
                 {
-                    combobox_ledeffects.SelectedIndex = _effectIndex + 1;
+                    combobox_ledeffects.SelectedIndex = (_effectIndex + 1) % combobox_ledeffects.Items.Count;
                 }
                 combobox_ledeffects.SelectedIndex = _effectIndex;
             }
@@ -1173,10 +1178,12 @@ namespace VelocityX.Pages
         {
             slider_ledbrightness.Value = 255;
             slider_leddirection.Value = 0;
+            // The default effect is selected first, so the default speed below is stored as its
+            // Speed_cur.
+            Combobox_SelectItemByString(combobox_ledeffects, MultiLangs.resStr[Projects.CurProject.LightingEffects.FirstOrDefault((i) => { return i.MCUeffectMode == Projects.CurProject.DefaultEffect; }).Name]!.ToString());
             slider_ledspeed.Maximum = Projects.CurProject.LightingEffects.FirstOrDefault((f) => { return f.MCUeffectMode == Projects.CurProject.DefaultEffect; }).Speed_max;
             slider_ledspeed.Minimum = Projects.CurProject.LightingEffects.FirstOrDefault((g) => { return g.MCUeffectMode == Projects.CurProject.DefaultEffect; }).Speed_min;
             slider_ledspeed.Value = Projects.CurProject.LightingEffects.FirstOrDefault((h) => { return h.MCUeffectMode == Projects.CurProject.DefaultEffect; }).Speed_default;
-            Combobox_SelectItemByString(combobox_ledeffects, MultiLangs.resStr[Projects.CurProject.LightingEffects.FirstOrDefault((i) => { return i.MCUeffectMode == Projects.CurProject.DefaultEffect; }).Name]!.ToString());
 
             ledeffect_apply(-1);
 

@@ -899,7 +899,8 @@ namespace VelocityX.Pages
         }
 
         /// <summary>
-        /// Turning Off back on restores the lighting: static mode resends every zone swatch, and
+        /// Turning Off back on restores the lighting: static mode resends every zone swatch (black
+        /// for an empty zone), and
         /// other effects are resent with brightness raised from 0 to full.
         /// </summary>
         private void togglebutton_ledeffectoff_Unchecked(object sender, RoutedEventArgs e)
@@ -913,6 +914,10 @@ namespace VelocityX.Pages
                     for (int j = 0; j < Projects.CurProject.StaticLEDmount; j++)
                     {
                         System.Windows.Media.Color temp = ((SolidColorBrush)((Border)FindName("Staticbtn_" + Projects.CurProject.Name + "_" + j.ToString())).Background).Color;
+                        // An empty zone shows the translucent white placeholder, so it is sent
+                        // black, as on effect selection.
+                        if (((Image)FindName("StaticAddbtn_" + Projects.CurProject.Name + "_" + j.ToString())).Visibility == Visibility.Visible)
+                            temp = System.Windows.Media.Colors.Black;
                         _tempR = temp.R.ToString();
                         _tempG = temp.G.ToString();
                         _tempB = temp.B.ToString();
@@ -1265,13 +1270,14 @@ namespace VelocityX.Pages
                 }
                 // Moves the picker to the loaded colour; for static it is the last zone's colour.
                 // The saved index maps as mode - 2 (mode 6 gives index 4). If that index is
-                // already selected, the lines below first select the next index, so the final
+                // already selected, the lines below first select the next index (the first after
+                // the last), so the final
                 // assignment changes the selection and raises SelectionChanged.
                 ColorSyncToUI(_tempR, _tempG, _tempB);
 
                 //2024/2/5 Error appear when click radiobtn if index not altered.Avoid it here->20240205
                 if (combobox_ledeffects.SelectedIndex == Convert.ToInt32(_seleffect) - 2)
-                    combobox_ledeffects.SelectedIndex = Convert.ToInt32(_seleffect) - 2 + 1;
+                    combobox_ledeffects.SelectedIndex = (Convert.ToInt32(_seleffect) - 2 + 1) % combobox_ledeffects.Items.Count;
                 combobox_ledeffects.SelectedIndex = Convert.ToInt32(_seleffect) - 2;
             }
             catch
@@ -1319,14 +1325,14 @@ namespace VelocityX.Pages
         {
             slider_ledbrightness.Value = 255;
             slider_leddirection.Value = 0;
-            // The speed range is set before Value so the default speed is not clamped by the
-            // previous effect's range.
-            slider_ledspeed.Maximum = Projects.CurProject.LightingEffects.FirstOrDefault(f => f.MCUeffectMode == Projects.CurProject.DefaultEffect).Speed_max;
-            slider_ledspeed.Minimum = Projects.CurProject.LightingEffects.FirstOrDefault(g => g.MCUeffectMode == Projects.CurProject.DefaultEffect).Speed_min;
-            slider_ledspeed.Value = Projects.CurProject.LightingEffects.FirstOrDefault(h => h.MCUeffectMode == Projects.CurProject.DefaultEffect).Speed_default;
             // Selecting the default effect raises SelectionChanged only when it differs from the
             // current one; ledeffect_apply below sends either way.
             Combobox_SelectItemByString(combobox_ledeffects, MultiLangs.resStr[(string)Projects.CurProject.LightingEffects.FirstOrDefault(i => i.MCUeffectMode == Projects.CurProject.DefaultEffect).Name]);
+            // Selected first, so the default speed below is stored as the default effect's
+            // Speed_cur. The speed range is set before Value so the default speed is not clamped.
+            slider_ledspeed.Maximum = Projects.CurProject.LightingEffects.FirstOrDefault(f => f.MCUeffectMode == Projects.CurProject.DefaultEffect).Speed_max;
+            slider_ledspeed.Minimum = Projects.CurProject.LightingEffects.FirstOrDefault(g => g.MCUeffectMode == Projects.CurProject.DefaultEffect).Speed_min;
+            slider_ledspeed.Value = Projects.CurProject.LightingEffects.FirstOrDefault(h => h.MCUeffectMode == Projects.CurProject.DefaultEffect).Speed_default;
             ledeffect_apply(-1);
             // Only the add images change; swatch colours and the card's zone colours are left as
             // they are.

@@ -785,8 +785,8 @@ namespace VelocityX.Pages
             ledeffect_apply(-1);
         }
         /// <summary>
-        /// Turns the lighting back on. At combo index 4, each zone swatch's colour is resent to its
-        /// zone; otherwise a zero brightness is raised to 255, so the effect is not sent invisible,
+        /// Turns the lighting back on. At combo index 4, each zone swatch's colour (black for an empty
+        /// zone) is resent to its zone; otherwise a zero brightness is raised to 255, so the effect is not sent invisible,
         /// before the frame is sent.
         /// </summary>
         private void togglebutton_ledeffectoff_Unchecked(object sender, RoutedEventArgs e)
@@ -799,6 +799,10 @@ namespace VelocityX.Pages
                     {
                         var querySC = ((Border)this.FindName("Staticbtn_" + Projects.CurProject.Name + "_" + i.ToString())).Background as SolidColorBrush;
                         var color = querySC.Color;
+                        // An empty zone shows the translucent white placeholder, so it is sent
+                        // black, as on effect selection.
+                        if (((Image)this.FindName("StaticAddbtn_" + Projects.CurProject.Name + "_" + i.ToString())).Visibility == Visibility.Visible)
+                            color = Colors.Black;
                         _tempR = color.R.ToString();
                         _tempG = color.G.ToString();
                         _tempB = color.B.ToString();
@@ -1152,10 +1156,11 @@ namespace VelocityX.Pages
                 ColorSyncToUI(_tempR, _tempG, _tempB);
 
                 // The combo index is the mode minus 2, so mode 4 gives index 2. If that index is
-                // already selected, the next one is selected first, so the final assignment really
+                // already selected, the next one (the first after the last) is selected first, so
+                // the final assignment really
                 // changes the selection and raises SelectionChanged, which sends the profile.
                 if (combobox_ledeffects.SelectedIndex == Convert.ToInt32(_seleffect) - 2)
-                { combobox_ledeffects.SelectedIndex = Convert.ToInt32(_seleffect) - 2 + 1; }
+                { combobox_ledeffects.SelectedIndex = (Convert.ToInt32(_seleffect) - 2 + 1) % combobox_ledeffects.Items.Count; }
                 combobox_ledeffects.SelectedIndex = Convert.ToInt32(_seleffect) - 2;
             }
             catch { }
@@ -1196,10 +1201,12 @@ namespace VelocityX.Pages
         {
             slider_ledbrightness.Value = 255;
             slider_leddirection.Value = 0;
+            // The default effect is selected first, so the default speed below is stored as its
+            // Speed_cur.
+            Combobox_SelectItemByString(combobox_ledeffects, (String)MultiLangs.resStr[Projects.CurProject.LightingEffects.FirstOrDefault(e => e.MCUeffectMode == Projects.CurProject.DefaultEffect).Name]);//Change combobox in LED_Page to the current selection
             slider_ledspeed.Maximum = Projects.CurProject.LightingEffects.FirstOrDefault(e => e.MCUeffectMode == Projects.CurProject.DefaultEffect).Speed_max;
             slider_ledspeed.Minimum = Projects.CurProject.LightingEffects.FirstOrDefault(e => e.MCUeffectMode == Projects.CurProject.DefaultEffect).Speed_min;
             slider_ledspeed.Value = Projects.CurProject.LightingEffects.FirstOrDefault(e => e.MCUeffectMode == Projects.CurProject.DefaultEffect).Speed_default;
-            Combobox_SelectItemByString(combobox_ledeffects, (String)MultiLangs.resStr[Projects.CurProject.LightingEffects.FirstOrDefault(e => e.MCUeffectMode == Projects.CurProject.DefaultEffect).Name]);//Change combobox in LED_Page to the current selection
 
             ledeffect_apply(-1);
 

@@ -569,10 +569,11 @@ namespace VelocityX.Pages
             public void CopyFrom(LedState source)
             {
                 // ParentModel is set first so the LedColor and IsActive setters below see the
-                // source's model and may write to the card. Those writes run before
-                // ControlLed_Byte0 and ControlLed_FWId are copied, so they use this instance's
-                // current values, which are 0 on a fresh instance.
+                // source's model and may write to the card. ControlLed_Byte0 and ControlLed_FWId
+                // are copied before them, so those writes reach the source's LED.
                 this.ParentModel = source.ParentModel;
+                this.ControlLed_Byte0 = source.ControlLed_Byte0;
+                this.ControlLed_FWId = source.ControlLed_FWId;
                 this.Id = source.Id;
                 this.LedColor = source.LedColor;
                 // A fresh LedState starts inactive, so copying an inactive state does not blank
@@ -587,8 +588,6 @@ namespace VelocityX.Pages
                 this.ControlLed_Width = source.ControlLed_Width;
                 this.ControlLed_Height = source.ControlLed_Height;
                 this.ControlLed_Group = source.ControlLed_Group;
-                this.ControlLed_Byte0 = source.ControlLed_Byte0;
-                this.ControlLed_FWId = source.ControlLed_FWId;
                 this.PreviewLed_X = source.PreviewLed_X;
                 this.PreviewLed_Y = source.PreviewLed_Y;
                 this.PreviewLed_Width = source.PreviewLed_Width;

@@ -246,7 +246,10 @@ namespace VelocityX.Pages.GPU_HWLighting
                     byte MCU_modeAddress = (VM.TheLighting_Model.MCU_Lighting_Mode_ReadAddress.FirstOrDefault(d => d.G == zone)).Value_Bytecode_value;
                     int deviceId_inTheSameType = VM.TheLighting_Model.DeviceId_inTheSameType;
                     // Writes seven zero bytes to the zone's mode register, then reads eight back:
-                    // byte 1 identifies the effect and bytes 2 to 7 hold its settings.
+                    // byte 1 identifies the effect and bytes 2 to 7 hold its settings. The zone's
+                    // transfers run under VM.I2cLock, so a preview pass still running cannot
+                    // interleave with them.
+                    lock (VM.I2cLock)
                     if (Dlls_Nvidia.Nvpower_I2CWriteEx_many(deviceId_inTheSameType, NV_I2C_speed, 0x60, MCU_modeAddress, new byte[7], 7) == 0)
                     {
                         byte[] readBuffer = new byte[0 + 8];

@@ -161,6 +161,13 @@ namespace VelocityX.Pages.GPU_HWLighting
                 {
                     layout.IsSelected = layout.G == selectedZone;
                 }
+                // With no firmware profile loaded yet (a software profile was used last), the zone
+                // is only marked; its effects are listed when a profile loads.
+                if (CurrentFWProfile == null)
+                {
+                    TheLighting_Model.IsSendToHardware = true;
+                    return;
+                }
                 var filteredFWEffects = CurrentFWProfile.FWeffects
                         .Where(effect => effect.G == selectedZone);
                 FilteredFWEffects = new ObservableCollection<FWeffect>(filteredFWEffects);
@@ -201,7 +208,7 @@ namespace VelocityX.Pages.GPU_HWLighting
                 if (param is FWProfile item)
                 {
                     // 如果用戶點擊的是已經顯示的 Profile (變為隱藏)                    
-                    if (item.Id == CurrentFWProfile.Id)
+                    if (item.Id == CurrentFWProfile?.Id)
                     {
                         // Clicking the profile already shown deselects every profile and sets Id
                         // to -1. The next click on it then no longer matches and reloads it.
@@ -295,8 +302,8 @@ namespace VelocityX.Pages.GPU_HWLighting
         }
 
         /// <summary>
-        /// async void, so an exception from the background Save is rethrown on the dispatcher
-        /// rather than returned to the caller.
+        /// async void, so an exception from Save is rethrown on the dispatcher rather than
+        /// returned to the caller.
         /// </summary>
         private async void InternalLoadProfile(int targetId)
         {
@@ -335,13 +342,13 @@ namespace VelocityX.Pages.GPU_HWLighting
             TheLighting_Model.IsSendToHardware = true;
 
             // 4. ✅ 顯示提示訊息並自動關閉 (解決程式無動靜的疑問)
-            IsProfileLoadedHitVisible = true;
-
-            // 5. 在背景執行寫入
-            await Task.Run(() => Save(TheLighting_Model));
-
             // FindResource throws if the "Applied" resource is missing.
             ProfileLoadedHitMessage = $"'{targetProfile.Id} - {targetProfile.Name}' {Application.Current.FindResource("Applied")}.";
+            IsProfileLoadedHitVisible = true;
+
+            // 5. Saved on this thread, so the profiles it enumerates are not changed meanwhile and
+            // two loads never write the file at once.
+            Save(TheLighting_Model);
 
             // 顯示 0.8 秒後自動消失
             await Task.Delay(800);

@@ -213,7 +213,7 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             // Update as long as there are changes in the range, offset, or viewport.
             if (e.ExtentWidthChange != 0 ||
                 e.ViewportWidthChange != 0 ||
-                e.HorizontalOffset != 0)
+                e.HorizontalChange != 0)
             {
                 // UpdateExternalScrollBar sets Value to the current offset, so the ValueChanged it
                 // raises scrolls to where the list already is.
@@ -281,9 +281,10 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
         // ==========================================
         private void SelectionCanvas_MouseMove(object sender, MouseEventArgs e)
         {
-            // Acts only while the left button is held. Ctrl is re-read on every move, so pressing
-            // or releasing it mid-drag switches modes immediately.
-            if (e.LeftButton != MouseButtonState.Pressed) return;
+            // Acts only while the left button is held for a drag that began on the canvas (which
+            // then holds the capture). Ctrl is re-read on every move, so pressing or releasing it
+            // mid-drag switches modes immediately.
+            if (e.LeftButton != MouseButtonState.Pressed || !SelectionCanvas.IsMouseCaptured) return;
 
             // Check if Ctrl is pressed
             bool isCtrlPressed = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl);
@@ -338,6 +339,9 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
         // ==========================================
         private void SelectionCanvas_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
+            // A press that began off the canvas, or with no frame loaded, started no drag.
+            if (!SelectionCanvas.IsMouseCaptured) return;
+
             // Hiding the rectangle and releasing capture come first, so the canvas returns to
             // normal input even though the commit below replaces every LED's state.
             SelectionRectangle.Visibility = Visibility.Collapsed;

@@ -292,7 +292,9 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             ProfileResetCommand = new RelayCommand(ResetCurrentProfile);
 
             _animationTimer = new System.Timers.Timer();
-            _animationTimer.Elapsed += (s, e) => NextFrameAuto();
+            // Ticks come on a thread-pool thread; each one runs on the UI thread, since the frame
+            // it sets refills UI-bound collections.
+            _animationTimer.Elapsed += (s, e) => Application.Current.Dispatcher.Invoke(NextFrameAuto);
 
             // ===========================================
             // Auto Load Last Used
@@ -377,13 +379,14 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
 
             SelectTheFirstFrame();
 
-            IsProfileLoadedHitVisible = true;
-
-            await Task.Run(() => { Save(TheLighting_Model); });
-
             // FindResource throws if no "Applied" resource exists.
             var Applied_ = Application.Current.FindResource("Applied").ToString();
             ProfileLoadedHitMessage = $"'{selectedSWprofile.Id.ToString() + " - " + selectedSWprofile.Name}' {Applied_}.";
+            IsProfileLoadedHitVisible = true;
+
+            // Saved on this thread, so the frames and profiles it enumerates are not edited
+            // meanwhile.
+            Save(TheLighting_Model);
         
             // The hint hides after 1000 ms.
             await Task.Delay(1000);
@@ -469,14 +472,19 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             // 3. ⚡ 極速跳過：只看 IsActive (模式都一樣)
             int loopCount = 0;
             // Skips frames with IsActive false, checking at most Count of them. If none are
-            // active, the timer is stopped directly.
+            // active, or without Loop none is left before the end, playback stops as at the end.
             while (!playlist[nextIndex].IsActive)
             {
+                if (!PlaybackMode_Loop && nextIndex + 1 >= playlist.Count)
+                {
+                    FrameControl("TogglePlayPause");
+                    return;
+                }
                 nextIndex = (nextIndex + 1) % playlist.Count;
                 loopCount++;
                 if (loopCount >= playlist.Count)
                 {
-                    _animationTimer.Stop();
+                    FrameControl("TogglePlayPause");
                     return;
                 }
             }
@@ -970,8 +978,9 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             {
                 
                 Save(TheLighting_Model);
-                CurrentSWProfile.Frames.Clear();
-                FrameControl("Add");
+                // Stops playback and drops the playlist and the frame selection with the frames.
+                CurrentSelectedFrames.Clear();
+                ResetCurrentProfile();
 
             }
             catch (Exception ex)
