@@ -336,6 +336,7 @@ namespace VelocityX.Pages
                 grid_OCscan_error.Visibility = Visibility.Visible;
                 textblock_OCscan_errorCode.Text = (string)MultiLangs.resStr["time out"];
                 textblock_timerDescription_finished.Text = ((string)MultiLangs.resStr["Total scan time"]) + ": " + ((Variables.TempTime - 1) * 3 / 60).ToString() + " " + (string)MultiLangs.resStr["Mins"];
+                OCscan_Stop();
             }
         }
         #endregion
@@ -427,6 +428,8 @@ namespace VelocityX.Pages
                             case 34:
                                 image_OCscan_btn_enabled.Visibility = Visibility.Visible;
                                 grid_showOCscan_coreValue.Visibility = Visibility.Hidden;
+                                // Removed first, so a repeated check leaves one subscription.
+                                image_OCscan_btn_enabled.MouseLeftButtonDown -= new MouseButtonEventHandler(Image_OCscan_btn_enabled_MouseLeftButtonDown);
                                 image_OCscan_btn_enabled.MouseLeftButtonDown += new MouseButtonEventHandler(Image_OCscan_btn_enabled_MouseLeftButtonDown);
                                 image_OCscan_btn_enabled.Cursor = Cursors.Hand;
                                 break;
@@ -506,12 +509,13 @@ namespace VelocityX.Pages
             // 超频sliderUI位置调整
             double sliderLeftMargin = Slider_CoreManualOC.Margin.Left;
             double sliderWidth = Slider_CoreManualOC.Width;
-            // Maps a value onto the slider track. The track is treated as width - 11 px, starting
-            // 5.5 px in, which is half the thumb. For example, min -200, max 300 and value 100
-            // give 0.6. With width 300, that is 0.6 * 289 + 5.5 = 178.9, and the left margin of 10
+            // Maps a value onto the slider track. The driver values are in thousandths of the
+            // slider unit, so they are divided by 1000 first. The track is treated as width - 11
+            // px, starting 5.5 px in, which is half the thumb. For example, min -200, max 300 and
+            // value 100 (100000 from the driver) give 0.6. With width 300, that is 0.6 * 289 + 5.5 = 178.9, and the left margin of 10
             // with the -10 offset gives 178.9. Maximum must exceed Minimum, or the margin becomes
             // NaN or infinite.
-            double percentageLocation = (_gpuOC - Slider_CoreManualOC.Minimum) / (Slider_CoreManualOC.Maximum - Slider_CoreManualOC.Minimum);
+            double percentageLocation = (_gpuOC / 1000.0 - Slider_CoreManualOC.Minimum) / (Slider_CoreManualOC.Maximum - Slider_CoreManualOC.Minimum);
             double newPointerMargin_CoreManualOC = percentageLocation * (sliderWidth - 11) + 5.5;
             double newGridshowOCscan_CoreManualOC = sliderLeftMargin + newPointerMargin_CoreManualOC - 10; // 微调
             double gridshowOCscan_TopMargin = Slider_CoreManualOC.Margin.Top + 15.5;
@@ -519,7 +523,7 @@ namespace VelocityX.Pages
 
             sliderLeftMargin = Slider_MemoryManualOC.Margin.Left;
             sliderWidth = Slider_MemoryManualOC.Width;
-            percentageLocation = (_memOC - Slider_MemoryManualOC.Minimum) / (Slider_MemoryManualOC.Maximum - Slider_MemoryManualOC.Minimum);
+            percentageLocation = (_memOC / 1000.0 - Slider_MemoryManualOC.Minimum) / (Slider_MemoryManualOC.Maximum - Slider_MemoryManualOC.Minimum);
             double newPointerMargin_MemManualOC = percentageLocation * (sliderWidth - 11) + 5.5;
             double newGridshow = sliderLeftMargin + newPointerMargin_MemManualOC - 10;
             gridshowOCscan_TopMargin = Slider_MemoryManualOC.Margin.Top + 15.5;
