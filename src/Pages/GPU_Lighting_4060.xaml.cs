@@ -1125,8 +1125,7 @@ namespace VelocityX.Pages
                 // The combo lists the effects in their order in LightingEffects, so the index is
                 // the position of the effect with this mode (mode 5, Flash, gives index 2). If that
                 // item is already selected, the next index (the first after the last) is selected
-                // first so that
-                // SelectionChanged still runs and sends the loaded profile.
+                // first so that SelectionChanged still runs and sends the loaded profile.
                 int _effectIndex = Array.FindIndex(Projects.CurProject.LightingEffects, le => le.MCUeffectMode == Convert.ToInt32(_seleffect));
                 if (combobox_ledeffects.SelectedIndex == _effectIndex)
                 {

@@ -900,8 +900,7 @@ namespace VelocityX.Pages
 
         /// <summary>
         /// Turning Off back on restores the lighting: static mode resends every zone swatch (black
-        /// for an empty zone), and
-        /// other effects are resent with brightness raised from 0 to full.
+        /// for an empty zone), and other effects are resent with brightness raised from 0 to full.
         /// </summary>
         private void togglebutton_ledeffectoff_Unchecked(object sender, RoutedEventArgs e)
         {
@@ -1271,8 +1270,8 @@ namespace VelocityX.Pages
                 // Moves the picker to the loaded colour; for static it is the last zone's colour.
                 // The saved index maps as mode - 2 (mode 6 gives index 4). If that index is
                 // already selected, the lines below first select the next index (the first after
-                // the last), so the final
-                // assignment changes the selection and raises SelectionChanged.
+                // the last), so the final assignment changes the selection and raises
+                // SelectionChanged.
                 ColorSyncToUI(_tempR, _tempG, _tempB);
 
                 //2024/2/5 Error appear when click radiobtn if index not altered.Avoid it here->20240205

@@ -785,9 +785,9 @@ namespace VelocityX.Pages
             ledeffect_apply(-1);
         }
         /// <summary>
-        /// Turns the lighting back on. At combo index 4, each zone swatch's colour (black for an empty
-        /// zone) is resent to its zone; otherwise a zero brightness is raised to 255, so the effect is not sent invisible,
-        /// before the frame is sent.
+        /// Turns the lighting back on. At combo index 4, each zone swatch's colour (black for an
+        /// empty zone) is resent to its zone; otherwise a zero brightness is raised to 255, so the
+        /// effect is not sent invisible, before the frame is sent.
         /// </summary>
         private void togglebutton_ledeffectoff_Unchecked(object sender, RoutedEventArgs e)
         {
@@ -1157,8 +1157,8 @@ namespace VelocityX.Pages
 
                 // The combo index is the mode minus 2, so mode 4 gives index 2. If that index is
                 // already selected, the next one (the first after the last) is selected first, so
-                // the final assignment really
-                // changes the selection and raises SelectionChanged, which sends the profile.
+                // the final assignment really changes the selection and raises SelectionChanged,
+                // which sends the profile.
                 if (combobox_ledeffects.SelectedIndex == Convert.ToInt32(_seleffect) - 2)
                 { combobox_ledeffects.SelectedIndex = (Convert.ToInt32(_seleffect) - 2 + 1) % combobox_ledeffects.Items.Count; }
                 combobox_ledeffects.SelectedIndex = Convert.ToInt32(_seleffect) - 2;

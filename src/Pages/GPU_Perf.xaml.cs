@@ -512,9 +512,9 @@ namespace VelocityX.Pages
             // Maps a value onto the slider track. The driver values are in thousandths of the
             // slider unit, so they are divided by 1000 first. The track is treated as width - 11
             // px, starting 5.5 px in, which is half the thumb. For example, min -200, max 300 and
-            // value 100 (100000 from the driver) give 0.6. With width 300, that is 0.6 * 289 + 5.5 = 178.9, and the left margin of 10
-            // with the -10 offset gives 178.9. Maximum must exceed Minimum, or the margin becomes
-            // NaN or infinite.
+            // value 100 (100000 from the driver) give 0.6. With width 300, that is 0.6 * 289 + 5.5
+            // = 178.9, and the left margin of 10 with the -10 offset gives 178.9. Maximum must
+            // exceed Minimum, or the margin becomes NaN or infinite.
             double percentageLocation = (_gpuOC / 1000.0 - Slider_CoreManualOC.Minimum) / (Slider_CoreManualOC.Maximum - Slider_CoreManualOC.Minimum);
             double newPointerMargin_CoreManualOC = percentageLocation * (sliderWidth - 11) + 5.5;
             double newGridshowOCscan_CoreManualOC = sliderLeftMargin + newPointerMargin_CoreManualOC - 10; // 微调
