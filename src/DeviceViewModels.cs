@@ -108,15 +108,13 @@ namespace VelocityX
                 }
                 else if (devicedata.MCUFW == "4070")
                 {
+                    var matchedProject = Projects.projectArray.FirstOrDefault(e => e.Name == "4070");
+                    if (matchedProject != null)
                     {
-                        var matchedProject = Projects.projectArray.FirstOrDefault(e => e.Name == "4070");
-                        if (matchedProject != null)
-                        {
-                            Projects.CurProject = matchedProject;
-                            Projects.CurProject.ID = devicedata.SSID;
-                            IsHWLightingSupport = true;
-                            HWLightingPageId = Pages.PageId.GPU_Lighting_4070;
-                        }
+                        Projects.CurProject = matchedProject;
+                        Projects.CurProject.ID = devicedata.SSID;
+                        IsHWLightingSupport = true;
+                        HWLightingPageId = Pages.PageId.GPU_Lighting_4070;
                     }
                 }
                 else if (devicedata.MCUFW == "4060")
@@ -248,7 +246,7 @@ namespace VelocityX
                         lighting_Model.PreviewLedLayouts.Select(preview =>
                         {
                             //取得PreviewLedLayouts的 ID對應ControlLedLayouts的ID
-                            controlLayoutDict.TryGetValue(preview.Id, out var tvItem);
+                            controlLayoutDict.TryGetValue(preview.Id, out var controlItem);
                             return new LedState
                             {
                                 ParentModel = lighting_Model,
@@ -262,20 +260,20 @@ namespace VelocityX
                                 GradientRatio = preview.GSoffset,
 
                                 //ControlLedLayouts這邊參數 後續寫入固件使用
-                                ControlLed_X = tvItem?.X ?? 0,
-                                ControlLed_Y = tvItem?.Y ?? 0,
-                                ControlLed_Width = tvItem?.W ?? 0,
-                                ControlLed_Height = tvItem?.H ?? 0,
-                                ControlLed_Group = tvItem?.G ?? string.Empty,
-                                ControlLed_Byte0 = Convert.ToByte(tvItem?.Byte0, 16),
-                                ControlLed_FWId = tvItem?.FWId ?? 0
+                                ControlLed_X = controlItem?.X ?? 0,
+                                ControlLed_Y = controlItem?.Y ?? 0,
+                                ControlLed_Width = controlItem?.W ?? 0,
+                                ControlLed_Height = controlItem?.H ?? 0,
+                                ControlLed_Group = controlItem?.G ?? string.Empty,
+                                ControlLed_Byte0 = Convert.ToByte(controlItem?.Byte0, 16),
+                                ControlLed_FWId = controlItem?.FWId ?? 0
                             };
                         })
                     );
                 var defaultSWProfiles = new ObservableCollection<SWProfile>();
                 // Profile 1 is preselected only when no saved software profiles exist; otherwise
                 // selection comes from the saved data.
-                bool isDefaultSWProfilenAdded = !lighting_Model.SWProfiles.Any();
+                bool isDefaultSWProfileAdded = !lighting_Model.SWProfiles.Any();
                 // Snapshot taken before SWProfiles is cleared below, because SWProfiles may be the
                 // saved entry's own collection.
                 var templateProfiles = lighting_Model.SWProfiles.ToList();
@@ -283,18 +281,10 @@ namespace VelocityX
                 // Always five software profiles, IDs 1 to 5, each starting with no frames.
                 for (int i = 1; i <= 5; i++)
                 {
-                    var cloneList = new ObservableCollection<LedState>();
-                    foreach (var led in defaultledstate)
-                    {
-                        var newLed = new LedState();
-                        newLed.CopyFrom(led);
-                        cloneList.Add(newLed);
-                    }
-
                     var profile = new SWProfile
                     {
                         Id = i,
-                        IsSelected = (i == 1) && isDefaultSWProfilenAdded,
+                        IsSelected = (i == 1) && isDefaultSWProfileAdded,
                         Frames = new ObservableCollection<Pages.Lighting_Model.Frame>()
                     };
                     defaultSWProfiles.Add(profile);

@@ -13,7 +13,7 @@ namespace VelocityX
         /// <summary>The program's folder, ending with a separator.</summary>
         internal static string APPpath = AppDomain.CurrentDomain.BaseDirectory;
         internal static string INIpath = APPpath + "VelocityX.ini";
-        internal static IniHelper iniHelper1 = new IniHelper(INIpath);
+        internal static IniHelper iniHelper = new IniHelper(INIpath);
     }
 
     /// <summary>Reads and writes one INI file through GetPrivateProfileStringW / WritePrivateProfileStringW.</summary>

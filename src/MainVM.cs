@@ -58,7 +58,7 @@ public class MainVM : ObservableObject
 			if( SetProperty( ref _selectedDevice, value ) && value != null )
 			{
 				// The pages read the device's index within its type from here.
-				Model.Statics.TheRadioBtn_InTheKindOfDevice_selected_index = value.TheDeviceData.DeviceId_inTheSameType;
+				Model.Statics.SelectedDeviceId_inTheSameType = value.TheDeviceData.DeviceId_inTheSameType;
 				if( value.TheDeviceData.Type == "DRAM" )
 				{
 					Set_AllSWLightingRunningAsHidden();

@@ -20,10 +20,10 @@ namespace VelocityX
 
         /// <summary>Hands the selected GPU's fans back to automatic control.</summary>
         public static void Nvpower_restoreCoolerSettings()
-            => Dlls_Nvidia.Nvpower_restoreCoolerSettings(Statics.TheRadioBtn_InTheKindOfDevice_selected_index);
+            => Dlls_Nvidia.Nvpower_restoreCoolerSettings(Statics.SelectedDeviceId_inTheSameType);
 
         /// <summary>Sets the selected GPU's fans to a fixed level in percent.</summary>
         public static void Nvpower_GPU_SetCoolerLevels(uint level)
-            => Dlls_Nvidia.Nvpower_GPU_SetCoolerLevels(Statics.TheRadioBtn_InTheKindOfDevice_selected_index, level);
+            => Dlls_Nvidia.Nvpower_GPU_SetCoolerLevels(Statics.SelectedDeviceId_inTheSameType, level);
     }
 }

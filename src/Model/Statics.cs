@@ -11,6 +11,6 @@ namespace VelocityX.Model
         public static Pages.PageId TheMapping_LightingPage { get; set; }
         public static bool Has_Gpu_LightingPage_EverBeenOpened { get; set; }
         public static bool Has_SSDcooler_LightingPage_EverBeenOpened { get; set; }
-        public static int TheRadioBtn_InTheKindOfDevice_selected_index { get; set; }
+        public static int SelectedDeviceId_inTheSameType { get; set; }
     }
 }

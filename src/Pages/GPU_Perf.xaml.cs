@@ -839,21 +839,21 @@ namespace VelocityX.Pages
             targetprofile = Projects.CurProject.Catalog + Projects.CurProject.ID + currentTag;
             try
             {
-                string manfanspdtype = GlobalData.iniHelper1.ReadString(targetprofile, "manfanspdtype", "");
+                string manfanspdtype = GlobalData.iniHelper.ReadString(targetprofile, "manfanspdtype", "");
                 switch (manfanspdtype)
                 {
                     case "1":
                         gpuVM.FanControlMode = 1;
                         break;
                     case "2":
-                        gpuVM.ManualFanSliderValue = GlobalData.iniHelper1.ReadInt(targetprofile, "manfanspd", 0);
+                        gpuVM.ManualFanSliderValue = GlobalData.iniHelper.ReadInt(targetprofile, "manfanspd", 0);
                         gpuVM.FanControlMode = 2;
                         break;
                     case "3":
                         for (int i = 1; i <= 5; i++)
                         {
-                            points[i].X = GlobalData.iniHelper1.ReadDouble(targetprofile, "point" + i + "X", 0);
-                            points[i].Y = GlobalData.iniHelper1.ReadDouble(targetprofile, "point" + i + "Y", 0);
+                            points[i].X = GlobalData.iniHelper.ReadDouble(targetprofile, "point" + i + "X", 0);
+                            points[i].Y = GlobalData.iniHelper.ReadDouble(targetprofile, "point" + i + "Y", 0);
                         }
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
@@ -991,7 +991,7 @@ namespace VelocityX.Pages
             // Kept false for the whole setup and set true only after timer1 starts, so setup
             // writes happen while the flag is false.
             gpuVM.IsUserControlLoaded = false;
-            nv_device_ID = Model.Statics.TheRadioBtn_InTheKindOfDevice_selected_index;
+            nv_device_ID = Model.Statics.SelectedDeviceId_inTheSameType;
             _ = Dlls_Nvidia.SetupTheTarget(nv_device_ID);
             grid_OCscan_waiting.Margin = new Thickness(0, 32, 0, 0);
             grid_OCscan_waiting.Visibility = Visibility.Hidden;
@@ -1009,7 +1009,7 @@ namespace VelocityX.Pages
             for (int i = 1; i <= 5; i++)
             {
                 targetprofile = Projects.CurProject.Catalog + Projects.CurProject.ID + i.ToString();
-                if (GlobalData.iniHelper1.ReadString(targetprofile, "customizedProfileName", "").Length == 0)
+                if (GlobalData.iniHelper.ReadString(targetprofile, "customizedProfileName", "").Length == 0)
                 {
                     ((RadioButton)FindName("radiobtn_profile_" + i.ToString())).IsEnabled = false;
                 }
@@ -1018,7 +1018,7 @@ namespace VelocityX.Pages
             // exitcode to "0".
             if (((MainWindow)Application.Current.MainWindow).exitcode == "0") // 初始化窗口时才执行
             {
-                gpuVM.ProfileLastSelect = GlobalData.iniHelper1.ReadString(Projects.CurProject.Catalog + Projects.CurProject.ID, "ProfileLastSelect", "");
+                gpuVM.ProfileLastSelect = GlobalData.iniHelper.ReadString(Projects.CurProject.Catalog + Projects.CurProject.ID, "ProfileLastSelect", "");
                 if (!gpuVM.ProfileNoSelectedBool)
                 {
                     // FindName returns null for an empty or unknown suffix, so nothing gets

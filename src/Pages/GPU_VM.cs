@@ -10,7 +10,7 @@ namespace VelocityX.Pages;
 
 /// <summary>
 /// Holds the GPU page state; fan mode changes and OC_apply call the Nvidia wrapper for the device
-/// at Statics.TheRadioBtn_InTheKindOfDevice_selected_index.
+/// at Statics.SelectedDeviceId_inTheSameType.
 /// </summary>
 public class GPU_VM : ObservableObject 
 {
@@ -144,7 +144,7 @@ public class GPU_VM : ObservableObject
                 // The slider is reset before the driver restore; ManualFanSliderValue_minimum
                 // stays 0 until something sets it.
                 ManualFanSliderValue = ManualFanSliderValue_minimum;
-                Dlls_Nvidia.Nvpower_restoreCoolerSettings(Statics.TheRadioBtn_InTheKindOfDevice_selected_index);
+                Dlls_Nvidia.Nvpower_restoreCoolerSettings(Statics.SelectedDeviceId_inTheSameType);
                 break;
             case 2:
                 ManualFanSliderIsEnabled = true;
@@ -154,7 +154,7 @@ public class GPU_VM : ObservableObject
                 FanAutoIsChecked = false;
                 // Convert.ToUInt32 rounds half to even, e.g. 42.5 gives 42 and 43.5 gives 44; a
                 // value below -0.5 throws OverflowException.
-                Dlls_Nvidia.Nvpower_GPU_SetCoolerLevels(Statics.TheRadioBtn_InTheKindOfDevice_selected_index,
+                Dlls_Nvidia.Nvpower_GPU_SetCoolerLevels(Statics.SelectedDeviceId_inTheSameType,
                     Convert.ToUInt32(ManualFanSliderValue));
                 break;
             case 3:
@@ -218,7 +218,7 @@ public class GPU_VM : ObservableObject
                 ProfileNoSelectedBool = !int.TryParse(_profileLastSelect, out _);
                 OnPropertyChanged("ProfileNoSelectedBool");
                 // Stored in a section named by the current project's Catalog followed by its ID.
-                GlobalData.iniHelper1.WriteString(Projects.CurProject.Catalog + Projects.CurProject.ID,
+                GlobalData.iniHelper.WriteString(Projects.CurProject.Catalog + Projects.CurProject.ID,
                     "ProfileLastSelect", _profileLastSelect, false);
             }
         }
@@ -271,11 +271,11 @@ public class GPU_VM : ObservableObject
                 // Offsets are scaled by 1000 and truncated toward zero, e.g. 150 becomes 150000
                 // and 0.0007 becomes 0.
                 Dlls_Nvidia.Nvpower_GPU_SetCoreClockDelta(
-                    Statics.TheRadioBtn_InTheKindOfDevice_selected_index,
+                    Statics.SelectedDeviceId_inTheSameType,
                     (int)(coreManualOCvalue * 1000));
                 
                 Dlls_Nvidia.Nvpower_GPU_SetMemoryClockDelta(
-                    Statics.TheRadioBtn_InTheKindOfDevice_selected_index,
+                    Statics.SelectedDeviceId_inTheSameType,
                     (int)(memManualOCvalue * 1000));
             }
             catch (AccessViolationException ex)

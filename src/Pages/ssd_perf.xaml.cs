@@ -38,7 +38,7 @@ namespace VelocityX.Pages
         public SSD_Perf()
         {
             InitializeComponent();
-            target = VelocityX.Model.Statics.TheRadioBtn_InTheKindOfDevice_selected_index;
+            target = VelocityX.Model.Statics.SelectedDeviceId_inTheSameType;
             RetrieveDataAndUpdateUI();
         }
 

@@ -24,7 +24,7 @@ namespace VelocityX.Pages
             var panel = new StackPanel { Margin = new Thickness(10) };
             AddRow(panel, "Core offset (MHz)", nameof(GPU_VM.CoreManualOCvalue), new Binding(nameof(GPU_VM.CoreOcMin)), new Binding(nameof(GPU_VM.CoreOcMax)));
             AddRow(panel, "Memory offset (MHz)", nameof(GPU_VM.MemManualOCvalue), new Binding(nameof(GPU_VM.MemOcMin)), new Binding(nameof(GPU_VM.MemOcMax)));
-            int gpu = Statics.TheRadioBtn_InTheKindOfDevice_selected_index;
+            int gpu = Statics.SelectedDeviceId_inTheSameType;
             if (Dlls_Nvidia.Nvpower_GPU_ClientPowerPoliciesGetInfoStatus(gpu, out _, out uint powerMin, out uint powerMax, out _) == 0)
             {
                 AddRow(panel, "Power limit (%)", nameof(GPU_VM.PowerCapManualvalue),

@@ -16,7 +16,7 @@ namespace VelocityX.Pages
             Title = "GPU information";
             Width = 420;
             SizeToContent = SizeToContent.Height;
-            int gpu = Statics.TheRadioBtn_InTheKindOfDevice_selected_index;
+            int gpu = Statics.SelectedDeviceId_inTheSameType;
             var name = new StringBuilder(256);
             var vbios = new StringBuilder(256);
             var branch = new StringBuilder(256);
