@@ -276,7 +276,7 @@ namespace VelocityX
         public ViewModel()
         {
             // canExecute is never changed in the shown code, so the command stays enabled.
-            HiButtonCommand = new RelayCommand<object>(new Action<object>(ShowMessage), param => canExecute);
+            HiButtonCommand = new RelayCommand<object>(ShowMessage, param => canExecute);
         }
 
 

@@ -35,7 +35,7 @@ namespace VelocityX.Pages
         public Page NextPage { get; set; }
 
 
-        private DispatcherTimer timer1 = new DispatcherTimer();
+        private DispatcherTimer gpuPerfTimer = new DispatcherTimer();
         private DispatcherTimer timer_OCscan = new DispatcherTimer();
 
         private int result;
@@ -49,13 +49,13 @@ namespace VelocityX.Pages
         public GPU_Perf()
         {
             InitializeComponent();
-            timer1.Tick += new EventHandler(GpuPerfTimerTick);
-            timer1.Interval = TimeSpan.FromSeconds(1);
+            gpuPerfTimer.Tick += GpuPerfTimerTick;
+            gpuPerfTimer.Interval = TimeSpan.FromSeconds(1);
         }
 
         void GpuPerfTimerTick(object sender, EventArgs e)
         {
-            if (Dlls_Nvidia.Nvpower_GPU_GetAllClockFrequencies(nv_device_ID, out uint coreClock, out uint memClock, 0) == 0)
+            if (Dlls_Nvidia.Nvpower_GPU_GetAllClockFrequencies(nv_device_ID, out uint coreClock, out uint memClock, (int)NVpower_GPU_CLOCK_FREQUENCIES_CLOCK_TYPE.NV_GPU_CLOCK_FREQUENCIES_CURRENT_FREQ) == 0)
             {
                 // Integer division by 1000 truncates, so 1920500 becomes 1920.
                 ProgressBar_CoreStatus.Value = coreClock / 1000;
@@ -123,13 +123,12 @@ namespace VelocityX.Pages
             }
             #endregion
 
-            GPU_VM gpu = (GPU_VM)base.DataContext;
             // Curve mode 3 (the mode the profile loader sets after reading the curve points) looks
             // up the fan level by whole degrees. temperatures has 101 entries, so the reading must
             // stay within 0..100. previousTemperatureSpeed starts at -1, so the first tick always
             // writes a level. After that, a level is written only when the looked-up value
             // changes.
-            if (gpu.FanControlMode == 3 && previousTemperatureSpeed != temperatures[temperature])
+            if (gpuVM.FanControlMode == 3 && previousTemperatureSpeed != temperatures[temperature])
             {
                 result = Dlls_Nvidia.Nvpower_GPU_SetCoolerLevels(nv_device_ID, Convert.ToUInt32(temperatures[temperature]));
                 previousTemperatureSpeed = temperatures[temperature];
@@ -171,15 +170,15 @@ namespace VelocityX.Pages
 
                 _myECGWindow = new window_ECG();
                 // If the page unloaded while this window was open, the tick timer is stopped here.
-                // Timers_Cleanup leaves timer1 running while the window exists so the window keeps
-                // receiving data.
+                // Timers_Cleanup leaves gpuPerfTimer running while the window exists so the window
+                // keeps receiving data.
                 _myECGWindow.Closed += (s, arg) =>
                 {
                     if (!IsLoaded)
                     {
-                        if (timer1 != null)
+                        if (gpuPerfTimer != null)
                         {
-                            timer1.Stop();
+                            gpuPerfTimer.Stop();
                         }
                     }
                     _myECGWindow = null;
@@ -364,7 +363,7 @@ namespace VelocityX.Pages
             grid_OCscan_waiting.Visibility = Visibility.Hidden;
             // Removing the handler first keeps a repeated start from subscribing it twice.
             timer_OCscan.Tick -= _OCscanTimer_Tick;
-            timer_OCscan.Tick += new EventHandler(_OCscanTimer_Tick);
+            timer_OCscan.Tick += _OCscanTimer_Tick;
             timer_OCscan.Interval = TimeSpan.FromSeconds(3);
             timer_OCscan.Start();
             // Runs one poll at once so progress shows without waiting 3 s. This first poll also
@@ -429,8 +428,8 @@ namespace VelocityX.Pages
                                 image_OCscan_btn_enabled.Visibility = Visibility.Visible;
                                 grid_showOCscan_coreValue.Visibility = Visibility.Hidden;
                                 // Removed first, so a repeated check leaves one subscription.
-                                image_OCscan_btn_enabled.MouseLeftButtonDown -= new MouseButtonEventHandler(Image_OCscan_btn_enabled_MouseLeftButtonDown);
-                                image_OCscan_btn_enabled.MouseLeftButtonDown += new MouseButtonEventHandler(Image_OCscan_btn_enabled_MouseLeftButtonDown);
+                                image_OCscan_btn_enabled.MouseLeftButtonDown -= Image_OCscan_btn_enabled_MouseLeftButtonDown;
+                                image_OCscan_btn_enabled.MouseLeftButtonDown += Image_OCscan_btn_enabled_MouseLeftButtonDown;
                                 image_OCscan_btn_enabled.Cursor = Cursors.Hand;
                                 break;
                             default:
@@ -489,7 +488,7 @@ namespace VelocityX.Pages
 
             // Detaches the handler attached in Check_OC_OCscan_status for state 34, so the recall
             // runs once per attach.
-            image_OCscan_btn_enabled.MouseLeftButtonDown -= new MouseButtonEventHandler(Image_OCscan_btn_enabled_MouseLeftButtonDown);
+            image_OCscan_btn_enabled.MouseLeftButtonDown -= Image_OCscan_btn_enabled_MouseLeftButtonDown;
             grid_OCscan_callbacktheValue.Visibility = Visibility.Hidden;
             image_OCscan_btn_enabled.Cursor = Cursors.Arrow;
         }
@@ -616,10 +615,10 @@ namespace VelocityX.Pages
         {
             // Deferred so that a focusing mouse click does not reset the caret after the selection
             // is made.
-            Dispatcher.BeginInvoke(new Action(() =>
+            Dispatcher.BeginInvoke(() =>
             {
                 ((TextBox)sender).SelectAll();
-            }));
+            });
         }
         private void textbox_OC_mem_value_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -667,7 +666,7 @@ namespace VelocityX.Pages
             enableOCscanAnimation = true;
             // Runs a tick at once so the animation starts on hover instead of up to 1 s later.
             // This also performs a full sensor poll.
-            GpuPerfTimerTick(timer1, EventArgs.Empty);
+            GpuPerfTimerTick(gpuPerfTimer, EventArgs.Empty);
         }
 
         private void image_OCscan_btn_enabled_MouseLeave(object sender, MouseEventArgs e)
@@ -713,10 +712,10 @@ namespace VelocityX.Pages
                     await Task.Delay(5);
                     Handlers.OSDprocess_handler = Dll_Win.FindWindow("FrameView", null);
                 }
-                // SW_MINIMIZE (6) and then SW_HIDE (0) keep the overlay process running without a
-                // visible window.
-                _ = Dll_Win.ShowWindow(Handlers.OSDprocess_handler, 6);
-                _ = Dll_Win.ShowWindow(Handlers.OSDprocess_handler, 0);
+                // SW_MINIMIZE and then SW_HIDE keep the overlay process running without a visible
+                // window.
+                _ = Dll_Win.ShowWindow(Handlers.OSDprocess_handler, Dll_Win.SW_MINIMIZE);
+                _ = Dll_Win.ShowWindow(Handlers.OSDprocess_handler, Dll_Win.SW_HIDE);
             }
             await Task.Delay(2300);
         }
@@ -733,25 +732,25 @@ namespace VelocityX.Pages
             IntPtr childWindow_p2 = Dll_Win.FindWindowEx(childWindow_p, childWindow_p1, "Button", "");
             IntPtr childWindow_p3 = Dll_Win.FindWindowEx(childWindow_p, childWindow_p2, "Button", "");
             IntPtr childWindow_p4 = Dll_Win.FindWindowEx(childWindow_p, childWindow_p3, "Button", "");
-            // 245 is BM_CLICK. The value stored in OverlayPos is the zero-based index of the
-            // button clicked: top-left is the 1st (0), bottom-left the 2nd (1), bottom-right the
-            // 3rd (2), and top-right the 4th (3).
+            // BM_CLICK presses one of the overlay's position buttons. The value stored in
+            // OverlayPos is the zero-based index of the button clicked: top-left is the 1st (0),
+            // bottom-left the 2nd (1), bottom-right the 3rd (2), and top-right the 4th (3).
             switch (e)
             {
                 case "Rectangle_TopLeft":
-                    _ = Dll_Win.SendMessage(childWindow_p1, 245, 0, 0);
+                    _ = Dll_Win.SendMessage(childWindow_p1, Dll_Win.BM_CLICK, 0, 0);
                     _ = Dll_Win.WritePrivateProfileStringW("MISC", "OverlayPos", "0", GlobalData.INIpath);
                     break;
                 case "Rectangle_BottomLeft":
-                    _ = Dll_Win.SendMessage(childWindow_p2, 245, 0, 0);
+                    _ = Dll_Win.SendMessage(childWindow_p2, Dll_Win.BM_CLICK, 0, 0);
                     _ = Dll_Win.WritePrivateProfileStringW("MISC", "OverlayPos", "1", GlobalData.INIpath);
                     break;
                 case "Rectangle_TopRight":
-                    _ = Dll_Win.SendMessage(childWindow_p4, 245, 0, 0);
+                    _ = Dll_Win.SendMessage(childWindow_p4, Dll_Win.BM_CLICK, 0, 0);
                     _ = Dll_Win.WritePrivateProfileStringW("MISC", "OverlayPos", "3", GlobalData.INIpath);
                     break;
                 case "Rectangle_BottomRight":
-                    _ = Dll_Win.SendMessage(childWindow_p3, 245, 0, 0);
+                    _ = Dll_Win.SendMessage(childWindow_p3, Dll_Win.BM_CLICK, 0, 0);
                     _ = Dll_Win.WritePrivateProfileStringW("MISC", "OverlayPos", "2", GlobalData.INIpath);
                     break;
             }
@@ -855,16 +854,16 @@ namespace VelocityX.Pages
                             points[i].X = GlobalData.iniHelper.ReadDouble(targetprofile, "point" + i + "X", 0);
                             points[i].Y = GlobalData.iniHelper.ReadDouble(targetprofile, "point" + i + "Y", 0);
                         }
-                        Dispatcher.BeginInvoke(new Action(() =>
+                        Dispatcher.BeginInvoke(() =>
                         {
-                            window_fanAdv existewindow = System.Windows.Application.Current.Windows.OfType<window_fanAdv>().FirstOrDefault();
-                            if (existewindow != null)
+                            window_fanAdv existingWindow = System.Windows.Application.Current.Windows.OfType<window_fanAdv>().FirstOrDefault();
+                            if (existingWindow != null)
                             {
-                                existewindow.ExportFromCenterPointToRecDot();
-                                existewindow.DrawTheLinebetweenRectDots(new System.Windows.Media.Pen(gpuVM.Rec_Dot_Color, 1.5));
-                                existewindow.ExportPolylineToArray();
+                                existingWindow.ExportFromCenterPointToRecDot();
+                                existingWindow.DrawTheLinebetweenRectDots(new System.Windows.Media.Pen(gpuVM.Rec_Dot_Color, 1.5));
+                                existingWindow.ExportPolylineToArray();
                             }
-                        }));
+                        });
                         gpuVM.FanControlMode = 3;
                         break;
                     default:
@@ -891,7 +890,7 @@ namespace VelocityX.Pages
 
                 // Power cap and frame-rate limit are applied in a later dispatcher pass, after the
                 // view-model setters above. The power cap is rounded to whole thousandths.
-                Dispatcher.BeginInvoke((Action)(() =>
+                Dispatcher.BeginInvoke(() =>
                 {
                     try
                     {
@@ -903,7 +902,7 @@ namespace VelocityX.Pages
                     {
                         Console.WriteLine("GPU set up failed：" + ex.Message);
                     }
-                }));
+                });
             }
             catch { }
             gpuVM.ProfileLastSelect = currentTag;
@@ -966,18 +965,18 @@ namespace VelocityX.Pages
             popup_toast_Profile.IsEnabled = false;
             // Takes only the last character of the section name as the profile number. This works
             // for the single-digit profiles 1..5.
-            RadioButton _radiobtn1 = ((RadioButton)((RadioButton)FindName("radiobtn_profile_" + targetprofile.Substring(targetprofile.Length - 1))));
-            _radiobtn1.IsChecked = false;
-            _radiobtn1.IsEnabled = false;
+            RadioButton profileRadioButton = (RadioButton)FindName("radiobtn_profile_" + targetprofile.Substring(targetprofile.Length - 1));
+            profileRadioButton.IsChecked = false;
+            profileRadioButton.IsEnabled = false;
         }
         #endregion
 
         public void Timers_Cleanup()
         {
-            // timer1 keeps running while the performance-monitor window is open, because the tick
-            // feeds that window.
-            if (_myECGWindow == null && timer1 != null)
-                timer1.Stop();
+            // gpuPerfTimer keeps running while the performance-monitor window is open, because the
+            // tick feeds that window.
+            if (_myECGWindow == null && gpuPerfTimer != null)
+                gpuPerfTimer.Stop();
             if (timer_OCscan != null)
             {
                 timer_OCscan.Stop();
@@ -988,7 +987,7 @@ namespace VelocityX.Pages
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Kept false for the whole setup and set true only after timer1 starts, so setup
+            // Kept false for the whole setup and set true only after gpuPerfTimer starts, so setup
             // writes happen while the flag is false.
             gpuVM.IsUserControlLoaded = false;
             nv_device_ID = Model.Statics.SelectedDeviceId_inTheSameType;
@@ -1063,7 +1062,7 @@ namespace VelocityX.Pages
                 gpuVM.MemOcMax = memMax / 1000;
             }
 
-            result = Dlls_Nvidia.Nvpower_GPU_GetAllClockFrequencies(nv_device_ID, out uint boostCore, out uint boostMem, 2);
+            result = Dlls_Nvidia.Nvpower_GPU_GetAllClockFrequencies(nv_device_ID, out uint boostCore, out uint boostMem, (int)NVpower_GPU_CLOCK_FREQUENCIES_CLOCK_TYPE.NV_GPU_CLOCK_FREQUENCIES_BOOST_CLOCK);
             if (result == 0)
             {
                 // Bar maximum is the boost clock plus the largest allowed offset, scaled down by
@@ -1153,7 +1152,7 @@ namespace VelocityX.Pages
             {
                 togglebtn_OSD.Visibility = Visibility.Hidden;
             }
-            timer1.Start();
+            gpuPerfTimer.Start();
             gpuVM.IsUserControlLoaded = true;
         }
 

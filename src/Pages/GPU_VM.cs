@@ -149,7 +149,7 @@ public class GPU_VM : ObservableObject
             case 2:
                 ManualFanSliderIsEnabled = true;
                 ManualFanValueColor = (Brush)Application.Current.FindResource("fanValue-enable");
-                Rec_Dot_Color = (Brush)(Application.Current.FindResource("recdot-disable"));
+                Rec_Dot_Color = (Brush)Application.Current.FindResource("recdot-disable");
 
                 FanAutoIsChecked = false;
                 // Convert.ToUInt32 rounds half to even, e.g. 42.5 gives 42 and 43.5 gives 44; a
