@@ -427,9 +427,9 @@ namespace VelocityX.Pages
             }
             else
             {
-                double _Hsv = slider_spectrum.Value / slider_spectrum.Maximum;
-                double _hSv = (slider_spectrum_brightness.Maximum - slider_spectrum_brightness.Value) / slider_spectrum_brightness.Maximum;
-                c = HSV.RGBFromHSV(_Hsv * 360, _hSv * 2, 1);
+                double H = slider_spectrum.Value / slider_spectrum.Maximum;
+                double S = (slider_spectrum_brightness.Maximum - slider_spectrum_brightness.Value) / slider_spectrum_brightness.Maximum;
+                c = HSV.RGBFromHSV(H * 360, S * 2, 1);
             }
             rectangle_colorpreview.Fill = new SolidColorBrush(Color.FromRgb(c.R, c.G, c.B));
             // Writing the boxes raises their TextChanged handlers, which update the _temp fields
@@ -454,9 +454,9 @@ namespace VelocityX.Pages
             }
             else
             {
-                double _Hsv = slider_spectrum.Value / slider_spectrum.Maximum;
-                double _hSv = (slider_spectrum_brightness.Maximum - slider_spectrum_brightness.Value) / slider_spectrum_brightness.Maximum;
-                c = HSV.RGBFromHSV(_Hsv * 360, _hSv * 2, 1);
+                double H = slider_spectrum.Value / slider_spectrum.Maximum;
+                double S = (slider_spectrum_brightness.Maximum - slider_spectrum_brightness.Value) / slider_spectrum_brightness.Maximum;
+                c = HSV.RGBFromHSV(H * 360, S * 2, 1);
             }
             rectangle_colorpreview.Fill = new SolidColorBrush(Color.FromRgb(c.R, c.G, c.B));
             TextBox_R.Text = c.R.ToString();
@@ -623,9 +623,9 @@ namespace VelocityX.Pages
                                     ledeffect_apply(i);
                                 }
                             }
-                            _tempR = TextBox_R.Text.ToString();
-                            _tempG = TextBox_G.Text.ToString();
-                            _tempB = TextBox_B.Text.ToString();
+                            _tempR = TextBox_R.Text;
+                            _tempG = TextBox_G.Text;
+                            _tempB = TextBox_B.Text;
                             // Hides the animation so only the still picture shows above the zone
                             // buttons.
                             image_GPUanimation.Visibility = Visibility.Hidden;
@@ -953,9 +953,9 @@ namespace VelocityX.Pages
                 ledeffect_apply(_staticbtn);
                 ((Image)FindName("StaticAddbtn_" + Projects.CurProject.Name + "_" + _staticbtn.ToString())).Visibility = Visibility.Visible;
                 ((Border)FindName("Staticbtn_" + Projects.CurProject.Name + "_" + _staticbtn.ToString())).Background = new SolidColorBrush(Color.FromRgb(Convert.ToByte(_tempR), Convert.ToByte(_tempG), Convert.ToByte(_tempB)));
-                _tempR = TextBox_R.Text.ToString();
-                _tempG = TextBox_G.Text.ToString();
-                _tempB = TextBox_B.Text.ToString();
+                _tempR = TextBox_R.Text;
+                _tempG = TextBox_G.Text;
+                _tempB = TextBox_B.Text;
             }
         }
         /// <summary>

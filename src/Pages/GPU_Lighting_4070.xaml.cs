@@ -528,38 +528,38 @@ namespace VelocityX.Pages
         {
             if (Isinitial)
             {
-                int tempint = 0;
+                int speed = 0;
                 // In static mode the third byte carries the zone index instead of a speed, and
                 // brightness is forced to full.
                 if (_staticZone > -1) // static 8zones
                 {
-                    tempint = _staticZone;
+                    speed = _staticZone;
                     slider_ledbrightness.Value = 255;
                 }
                 else //other cases
                 {
                     // Speed is inverted for the card: slider 200 sends 55. Convert.ToByte rounds a
                     // fractional slider value.
-                    tempint = Convert.ToByte(255 - slider_ledspeed.Value);
+                    speed = Convert.ToByte(255 - slider_ledspeed.Value);
                 }
-                double tempchecked = 0;
+                double direction = 0;
                 // Flash takes direction inverted, the reverse of the mapping in the constructor.
                 if (Projects.CurProject.CurEffect.Name == "Flash")
                 {
-                    if (slider_leddirection.Value == 1) { tempchecked = 0; }
-                    else { tempchecked = 1; }
+                    if (slider_leddirection.Value == 1) { direction = 0; }
+                    else { direction = 1; }
                 }
                 else
                 {
-                    tempchecked = slider_leddirection.Value;
+                    direction = slider_leddirection.Value;
                 }
                 // Breath always sends direction 1, whatever the slider shows.
                 if (Projects.CurProject.CurEffect.Name == "Breath")
                 {
-                    tempchecked = 1;
+                    direction = 1;
                 }
 
-                byte[] i2c_data = new byte[] { Convert.ToByte(Projects.CurProject.CurEffect.MCUeffectMode), Convert.ToByte(slider_ledbrightness.Value), Convert.ToByte(tempint), Convert.ToByte(tempchecked), Convert.ToByte(_tempR), Convert.ToByte(_tempG), Convert.ToByte(_tempB) };
+                byte[] i2c_data = new byte[] { Convert.ToByte(Projects.CurProject.CurEffect.MCUeffectMode), Convert.ToByte(slider_ledbrightness.Value), Convert.ToByte(speed), Convert.ToByte(direction), Convert.ToByte(_tempR), Convert.ToByte(_tempG), Convert.ToByte(_tempB) };
                 APIresult = Dlls_Nvidia.Nvpower_I2CWriteEx_many(DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x02, i2c_data, i2c_data.Length);
 
                 // If Off was checked, unchecking it raises togglebutton_ledeffectoff_Unchecked,
@@ -715,9 +715,9 @@ namespace VelocityX.Pages
                             }
                             // Puts the picker's colour back into the _temp strings after the zone
                             // loops overwrote them.
-                            _tempR = TextBox_R.Text.ToString();
-                            _tempG = TextBox_G.Text.ToString();
-                            _tempB = TextBox_B.Text.ToString();
+                            _tempR = TextBox_R.Text;
+                            _tempG = TextBox_G.Text;
+                            _tempB = TextBox_B.Text;
                             image_GPUanimation.Visibility = Visibility.Hidden;
 
                             BitmapImage _bitmapImage2 = new BitmapImage();
@@ -1102,9 +1102,9 @@ namespace VelocityX.Pages
                 ((Border)FindName("Staticbtn_" + Projects.CurProject.Name + "_" + num.ToString())).Background = new SolidColorBrush(Color.FromRgb(Convert.ToByte(_tempR), Convert.ToByte(_tempG), Convert.ToByte(_tempB)));
 
                 // Restores the picker colour so later effect commands are not sent black.
-                _tempR = TextBox_R.Text.ToString();
-                _tempG = TextBox_G.Text.ToString();
-                _tempB = TextBox_B.Text.ToString();
+                _tempR = TextBox_R.Text;
+                _tempG = TextBox_G.Text;
+                _tempB = TextBox_B.Text;
             }
         }
         /// <summary>

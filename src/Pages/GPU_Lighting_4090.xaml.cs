@@ -144,11 +144,11 @@ namespace VelocityX.Pages
 
             // Queries the current lighting state: seven zero bytes are written with the 0x82 code
             // and eight bytes are read back. The read is attempted only when the write returned 0.
-            APIresult = Nvpower_I2CWriteEx_many((int)DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x82, new byte[7], 7);
+            APIresult = Nvpower_I2CWriteEx_many(DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x82, new byte[7], 7);
             if (APIresult == 0)
             {
                 byte[] byteread = new byte[8];//Perform data readout
-                APIresult = Nvpower_I2CReadEx_many((int)DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x82, byteread, byteread.Length);
+                APIresult = Nvpower_I2CReadEx_many(DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x82, byteread, byteread.Length);
 
                 // Reply layout: byte 1 is the effect mode, 2 the brightness, 3 the speed, 4 the
                 // direction and 5 to 7 the R, G and B; byte 0 is not used.
@@ -225,10 +225,10 @@ namespace VelocityX.Pages
                             // failed write or read leaves that swatch at its XAML placeholder.
                             for (byte i = 0; i < Projects.CurProject.StaticLEDmount; i++)
                             {
-                                APIresult = Nvpower_I2CWriteEx_many((int)DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x83, new byte[7] { i, 0x00, 0, 0, 0, 0, 0 }, 7);
+                                APIresult = Nvpower_I2CWriteEx_many(DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x83, new byte[7] { i, 0x00, 0, 0, 0, 0, 0 }, 7);
                                 if (APIresult == 0)
                                 {
-                                    APIresult = Nvpower_I2CReadEx_many((int)DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x83, staticC, staticC.Length);
+                                    APIresult = Nvpower_I2CReadEx_many(DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x83, staticC, staticC.Length);
                                     if (APIresult == 0)
                                     {
                                         byte _sr = staticC[2];
@@ -281,7 +281,7 @@ namespace VelocityX.Pages
         void ColorSyncToUI(string R, string G, string B)//Synchronize the RGB value to the spectrum slider
         {
             double H; double S; double V;
-            var brush = new SolidColorBrush((Color.FromRgb(Convert.ToByte(R), Convert.ToByte(G), Convert.ToByte(B))));
+            var brush = new SolidColorBrush(Color.FromRgb(Convert.ToByte(R), Convert.ToByte(G), Convert.ToByte(B)));
             HSV.BrushToHSV(brush, out H, out S, out V);
 
             // The slider is 255 wide and its maximum is 255, so the hue maps straight onto the
@@ -367,7 +367,7 @@ namespace VelocityX.Pages
         private void togglebutton_ledeffectoff_Checked(object sender, RoutedEventArgs e) //Turn on the profile
         {
             if (Isinitial)
-                APIresult = Nvpower_I2CWriteEx_many((int)DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x02, new byte[7] { 0, 0, 0, 0, 0, 0, 0 }, 7);
+                APIresult = Nvpower_I2CWriteEx_many(DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x02, new byte[7] { 0, 0, 0, 0, 0, 0, 0 }, 7);
         }
         /// <summary>
         /// The hue runs from 0 to 360 degrees over the slider width; for example, value 127.5 gives
@@ -402,7 +402,7 @@ namespace VelocityX.Pages
                 c = HSV.RGBFromHSV(H * 360, S * 2, 1);
             }
 
-            rectangle_colorpreview.Fill = new SolidColorBrush(Color.FromRgb(c.R, c.G, c.B)); ;
+            rectangle_colorpreview.Fill = new SolidColorBrush(Color.FromRgb(c.R, c.G, c.B));
             // Writing the text boxes runs their TextChanged handlers, which update the _temp
             // strings, the preview and the hex text once Isinitial is set.
             TextBox_R.Text = c.R.ToString();
@@ -427,7 +427,7 @@ namespace VelocityX.Pages
                 c = HSV.RGBFromHSV(H * 360, S * 2, 1);
             }
 
-            rectangle_colorpreview.Fill = new SolidColorBrush(Color.FromRgb(c.R, c.G, c.B)); ;
+            rectangle_colorpreview.Fill = new SolidColorBrush(Color.FromRgb(c.R, c.G, c.B));
             TextBox_R.Text = c.R.ToString();
             TextBox_G.Text = c.G.ToString();
             TextBox_B.Text = c.B.ToString();
@@ -475,7 +475,7 @@ namespace VelocityX.Pages
                 // The colour always comes from the _temp strings, not straight from the text
                 // boxes.
                 byte[] data = new byte[] { Convert.ToByte(Projects.CurProject.CurEffect.MCUeffectMode), Convert.ToByte(slider_ledbrightness.Value), Convert.ToByte(speed), Convert.ToByte(d), Convert.ToByte(_tempR), Convert.ToByte(_tempG), Convert.ToByte(_tempB) };
-                APIresult = Nvpower_I2CWriteEx_many((int)DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x02, data, data.Length);
+                APIresult = Nvpower_I2CWriteEx_many(DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x02, data, data.Length);
                 // Marks the lighting as on. If the toggle was checked, this raises its Unchecked
                 // handler, which sends a frame again.
                 togglebutton_ledeffectoff.IsChecked = false;
@@ -620,9 +620,9 @@ namespace VelocityX.Pages
                                     ledeffect_apply(i);
                                 }
                             }
-                            _tempR = TextBox_R.Text.ToString();
-                            _tempG = TextBox_G.Text.ToString();
-                            _tempB = TextBox_B.Text.ToString();
+                            _tempR = TextBox_R.Text;
+                            _tempG = TextBox_G.Text;
+                            _tempB = TextBox_B.Text;
 
                             image_GPUanimation.Visibility = Visibility.Hidden;
                             image_GPUpic.Source = new BitmapImage(new Uri("/Styles/Projects/LED/" + Projects.CurProject.Name + "_lighting_static.png", UriKind.Relative));
@@ -997,9 +997,9 @@ namespace VelocityX.Pages
                     ((Border)this.FindName("Staticbtn_" + Projects.CurProject.Name + "_" + target.ToString())).BorderThickness = new Thickness(0d);
                 }
 
-                _tempR = TextBox_R.Text.ToString();
-                _tempG = TextBox_G.Text.ToString();
-                _tempB = TextBox_B.Text.ToString();
+                _tempR = TextBox_R.Text;
+                _tempG = TextBox_G.Text;
+                _tempB = TextBox_B.Text;
             }
         }
         /// <summary>
