@@ -496,9 +496,9 @@ namespace VelocityX.Pages
                                 // is set, without checking IsSWcaller. When IsSWcaller is also
                                 // set, the LedColor assignment just above has already sent the
                                 // same all-zero packet, so the card receives it twice.
-                                var Addr = 400;
-                                byte[] Data = { 9, Convert.ToByte(0xff), Convert.ToByte(ControlLed_FWId), 0, 0, 0, 0 };
-                                Class.Dlls_Nvidia.Nvpower_I2CWriteEx_many(ParentModel.DeviceId_inTheSameType, Addr, 0x60, ControlLed_Byte0, Data, Data.Length);
+                                var i2cSpeed = 400;
+                                byte[] Data = { 9, 0xff, Convert.ToByte(ControlLed_FWId), 0, 0, 0, 0 };
+                                Class.Dlls_Nvidia.Nvpower_I2CWriteEx_many(ParentModel.DeviceId_inTheSameType, i2cSpeed, 0x60, ControlLed_Byte0, Data, Data.Length);
                             }
                         }
                     }
@@ -537,7 +537,7 @@ namespace VelocityX.Pages
                     // LED already has still sends a packet to the card.
                     if (ParentModel != null && ParentModel.IsSWcaller && ParentModel.IsSendToHardware)
                     {
-                        var Addr = 400;
+                        var i2cSpeed = 400;
                         // Only an exact match with Colors.Transparent (#00FFFFFF) sends zeros. Any
                         // other colour sends its RGB even when its alpha is 0, so #00FF0000 lights
                         // the LED at 255,0,0.
@@ -546,13 +546,13 @@ namespace VelocityX.Pages
                             // This is a 7-byte packet: 9, 0xFF, FWId, 0, R, G, B. Alpha is never
                             // sent. Convert.ToByte throws OverflowException if ControlLed_FWId is
                             // outside 0..255.
-                            byte[] Data = { 9, Convert.ToByte(0xff), Convert.ToByte(ControlLed_FWId), 0, Convert.ToByte(value.R), Convert.ToByte(value.G), Convert.ToByte(value.B) };
-                            Class.Dlls_Nvidia.Nvpower_I2CWriteEx_many(ParentModel.DeviceId_inTheSameType, Addr, 0x60, ControlLed_Byte0, Data, Data.Length);
+                            byte[] Data = { 9, 0xff, Convert.ToByte(ControlLed_FWId), 0, value.R, value.G, value.B };
+                            Class.Dlls_Nvidia.Nvpower_I2CWriteEx_many(ParentModel.DeviceId_inTheSameType, i2cSpeed, 0x60, ControlLed_Byte0, Data, Data.Length);
                         }
                         if (value == Colors.Transparent)
                         {
-                            byte[] Data = { 9, Convert.ToByte(0xff), Convert.ToByte(ControlLed_FWId), 0, 0, 0, 0 };
-                            Class.Dlls_Nvidia.Nvpower_I2CWriteEx_many(ParentModel.DeviceId_inTheSameType, Addr, 0x60, ControlLed_Byte0, Data, Data.Length);
+                            byte[] Data = { 9, 0xff, Convert.ToByte(ControlLed_FWId), 0, 0, 0, 0 };
+                            Class.Dlls_Nvidia.Nvpower_I2CWriteEx_many(ParentModel.DeviceId_inTheSameType, i2cSpeed, 0x60, ControlLed_Byte0, Data, Data.Length);
                         }
                     }
                 }

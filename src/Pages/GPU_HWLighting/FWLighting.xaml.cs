@@ -153,11 +153,11 @@ namespace VelocityX.Pages.GPU_HWLighting
                                     // bytes; a nonzero return from either call skips this LED.
                                     lock (i2cLock)
                                     {
-                                        if (Dlls_Nvidia.Nvpower_I2CWriteEx_many(deviceId, NV_I2C_speed, 96,
+                                        if (Dlls_Nvidia.Nvpower_I2CWriteEx_many(deviceId, NV_I2C_speed, 0x60,
                                             physicalMcuReg, new byte[] { (byte)ledFwId, 0, 0, 0, 0, 0, 0 }, 7) != 0)
                                             continue;
 
-                                        if (Dlls_Nvidia.Nvpower_I2CReadEx_many(deviceId, NV_I2C_speed, 96,
+                                        if (Dlls_Nvidia.Nvpower_I2CReadEx_many(deviceId, NV_I2C_speed, 0x60,
                                             physicalMcuReg, checkBytes, checkBytes.Length) != 0)
                                             continue;
                                     }
@@ -243,7 +243,7 @@ namespace VelocityX.Pages.GPU_HWLighting
                 // One readback per distinct zone key G found in ControlLedLayouts.
                 foreach (var zone in VM.TheLighting_Model.ControlLedLayouts.Select(x => x.G).Distinct().ToList())
                 {
-                    byte MCU_modeAddress = (VM.TheLighting_Model.MCU_Lighting_Mode_ReadAddress.FirstOrDefault(d => d.G == zone)).Value_Bytecode_value;
+                    byte MCU_modeAddress = VM.TheLighting_Model.MCU_Lighting_Mode_ReadAddress.FirstOrDefault(d => d.G == zone).Value_Bytecode_value;
                     int deviceId_inTheSameType = VM.TheLighting_Model.DeviceId_inTheSameType;
                     // Writes seven zero bytes to the zone's mode register, then reads eight back:
                     // byte 1 identifies the effect and bytes 2 to 7 hold its settings. The zone's
@@ -252,7 +252,7 @@ namespace VelocityX.Pages.GPU_HWLighting
                     lock (VM.I2cLock)
                     if (Dlls_Nvidia.Nvpower_I2CWriteEx_many(deviceId_inTheSameType, NV_I2C_speed, 0x60, MCU_modeAddress, new byte[7], 7) == 0)
                     {
-                        byte[] readBuffer = new byte[0 + 8];
+                        byte[] readBuffer = new byte[8];
                         if (Dlls_Nvidia.Nvpower_I2CReadEx_many(deviceId_inTheSameType, NV_I2C_speed, 0x60, MCU_modeAddress, readBuffer, readBuffer.Length) == 0)
                         {
                             byte _effect = readBuffer[1];
@@ -282,7 +282,7 @@ namespace VelocityX.Pages.GPU_HWLighting
                                             chosen.IsActive = true;
                                             if (Dlls_Nvidia.Nvpower_I2CWriteEx_many(deviceId_inTheSameType, NV_I2C_speed, 0x60, MCU_modeAddress, new byte[] { Convert.ToByte(chosen.ControlLed_FWId), 0, 0, 0, 0, 0, 0 }, 7) == 0)
                                             {
-                                                var buffer = new byte[0 + 8];
+                                                var buffer = new byte[8];
                                                 if (Dlls_Nvidia.Nvpower_I2CReadEx_many(deviceId_inTheSameType, NV_I2C_speed, 0x60, MCU_modeAddress, buffer, readBuffer.Length) == 0)
                                                 {
                                                     var hex_R2 = buffer[2];
@@ -948,7 +948,7 @@ namespace VelocityX.Pages.GPU_HWLighting
 
                     if (resultCode == 0)
                     {
-                        byte[] readBuffer = new byte[0 + 8];
+                        byte[] readBuffer = new byte[8];
                         if (Dlls_Nvidia.Nvpower_I2CReadEx_many(VM.TheLighting_Model.DeviceId_inTheSameType, NV_I2C_speed, 0x60, 0x81, readBuffer, readBuffer.Length) == 0)
                         {
                             var fw3 = readBuffer[4]; var fw2 = readBuffer[5]; var fw1 = readBuffer[6]; var fw0 = readBuffer[7];

@@ -333,7 +333,7 @@ namespace VelocityX.Pages.GPU_HWLighting
                 var filteredFWEffects = CurrentFWProfile.FWeffects
                         .Where(effect => effect.G == selectedZone);
 
-                FilteredFWEffects = new System.Collections.ObjectModel.ObservableCollection<FWeffect>(filteredFWEffects);
+                FilteredFWEffects = new ObservableCollection<FWeffect>(filteredFWEffects);
 
                 SelectedFWEffect = FilteredFWEffects.FirstOrDefault(d => d.IsSelected);
             }
@@ -482,10 +482,10 @@ namespace VelocityX.Pages.GPU_HWLighting
                 g,                 // G
                 b                  // B
             };
-            int deviceId = 400;
+            int i2cSpeed = 400;
             // DeviceId_inTheSameType picks which card of this type receives the write, at bus
             // address 0x60.
-            VelocityX.Class.Dlls_Nvidia.Nvpower_I2CWriteEx_many(TheLighting_Model.DeviceId_inTheSameType, deviceId, 0x60, register, data, data.Length);
+            Dlls_Nvidia.Nvpower_I2CWriteEx_many(TheLighting_Model.DeviceId_inTheSameType, i2cSpeed, 0x60, register, data, data.Length);
         }
 
         public void SelectedFWprofiles_SettingApply()
