@@ -1059,15 +1059,15 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             // "01.02.1a.00". A non-zero return shows nothing.
             if (Keyboard.Modifiers == ModifierKeys.Control)
             {
-                int ledID = 0x190;
+                int i2cSpeed = 400;
 
-                if (Dlls_Nvidia.Nvpower_I2CWriteEx_many(VM.TheLighting_Model.DeviceId_inTheSameType, ledID, (ushort)0x60, 0x81, new byte[7], 7) == 0)
+                if (Dlls_Nvidia.Nvpower_I2CWriteEx_many(VM.TheLighting_Model.DeviceId_inTheSameType, i2cSpeed, 0x60, 0x81, new byte[7], 7) == 0)
                 {
-                    byte[]? buffer = new byte[8];
+                    byte[] buffer = new byte[8];
 
-                    if (Dlls_Nvidia.Nvpower_I2CReadEx_many(VM.TheLighting_Model.DeviceId_inTheSameType, (ushort)ledID, (ushort)0x60, 0x81, buffer, buffer.Length) == 0)
+                    if (Dlls_Nvidia.Nvpower_I2CReadEx_many(VM.TheLighting_Model.DeviceId_inTheSameType, i2cSpeed, 0x60, 0x81, buffer, buffer.Length) == 0)
                     {
-                     string version = $"{buffer[4]:x2}.{buffer[5]:x2}.{buffer[6]:x2}.{buffer[7]:x2}";
+                        string version = $"{buffer[4]:x2}.{buffer[5]:x2}.{buffer[6]:x2}.{buffer[7]:x2}";
                         MessageBox.Show("Lighting FW ver: " + version);
                     }
                 }

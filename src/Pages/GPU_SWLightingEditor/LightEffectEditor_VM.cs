@@ -207,7 +207,7 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             {
                 if (param is string modeStr)
                 {
-                    FrameControl(modeStr.ToString());
+                    FrameControl(modeStr);
                 }
                 else if (param is Lighting_Model.Frame frameToToggle)
                 {
@@ -278,7 +278,7 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             {
                 if(param is string modeStr)
                 {
-                    LedControl(modeStr.ToString());
+                    LedControl(modeStr);
                 }
             });
 
@@ -299,14 +299,14 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             // ===========================================
             // Auto Load Last Used
             // ===========================================
-            Lighting_Model.SWProfile? LastUsedProfile = TheLighting_Model.SWProfiles
+            Lighting_Model.SWProfile lastUsedProfile = TheLighting_Model.SWProfiles
                                                 .FirstOrDefault(p => p.IsSelected);
-            if (TheLighting_Model.IsSWProfile_LastUsed && LastUsedProfile != null)
+            if (TheLighting_Model.IsSWProfile_LastUsed && lastUsedProfile != null)
             {
                 // isManualClick is false, so this call never takes the toggle-off branch. The
                 // method runs synchronously up to its first await, so the frames are already
                 // copied and selected when playback starts below.
-                LoadProfileToCurrentProfile(LastUsedProfile, false);
+                LoadProfileToCurrentProfile(lastUsedProfile, false);
                 FrameControl("TogglePlayPause");
                 TheLighting_Model.IsSWcaller = true;
             }
@@ -380,8 +380,8 @@ namespace VelocityX.Pages.GPU_SWLightingEditor
             SelectTheFirstFrame();
 
             // FindResource throws if no "Applied" resource exists.
-            var Applied_ = Application.Current.FindResource("Applied").ToString();
-            ProfileLoadedHitMessage = $"'{selectedSWprofile.Id.ToString() + " - " + selectedSWprofile.Name}' {Applied_}.";
+            var applied = Application.Current.FindResource("Applied").ToString();
+            ProfileLoadedHitMessage = $"'{selectedSWprofile.Id} - {selectedSWprofile.Name}' {applied}.";
             IsProfileLoadedHitVisible = true;
 
             // Saved on this thread, so the frames and profiles it enumerates are not edited
