@@ -221,12 +221,12 @@ namespace VelocityX.Class
                             bool flagGo = DeviceIoControl(driveHandle, IOCTL_DISK_GET_DRIVE_GEOMETRY_EX, IntPtr.Zero, 0, geoOutPtr,
                               sizeOutput, out uint res, IntPtr.Zero);
                             // The layout is read only after geometry succeeds. If geometry fails,
-                            // DiskGeoMetryEx stays zeroed, DriveLayout keeps its default and
+                            // DiskGeometryEx stays zeroed, DriveLayout keeps its default and
                             // Partitions stays empty.
                             if (flagGo)
                             {
-                                DISK_GEOMETRY_EX diskGeoMetryEx = Marshal.PtrToStructure<DISK_GEOMETRY_EX>(geoOutPtr);
-                                drive.DiskGeoMetryEx = diskGeoMetryEx;
+                                DISK_GEOMETRY_EX diskGeometryEx = Marshal.PtrToStructure<DISK_GEOMETRY_EX>(geoOutPtr);
+                                drive.DiskGeometryEx = diskGeometryEx;
 
 
                                 // Get DriveLayOut
@@ -1039,7 +1039,7 @@ namespace VelocityX.Class
 
         /// <summary>
         /// One physical drive as found by Drives. DriveNumber is the N in \\.\PhysicalDriveN, and
-        /// DiskGeoMetryEx and DriveLayout stay default when their queries fail.
+        /// DiskGeometryEx and DriveLayout stay default when their queries fail.
         /// </summary>
         public class DriveInfo
         {
@@ -1049,7 +1049,7 @@ namespace VelocityX.Class
             public DriveID DriveID { get; set; }
             public SmartInfo SmartInfo { get; set; }
 
-            public DISK_GEOMETRY_EX DiskGeoMetryEx;
+            public DISK_GEOMETRY_EX DiskGeometryEx;
 
             public DRIVE_LAYOUT_INFORMATION_EX DriveLayout;
 
@@ -1057,7 +1057,7 @@ namespace VelocityX.Class
             /// Uses DiskSize from geometry, so a drive whose geometry call failed shows "0.00
             /// Bytes".
             /// </summary>
-            public override string ToString() { return string.Format("PhysicalDrive{0} ({1})", DriveNumber, GetAsBestFitSizeUnit(DiskGeoMetryEx.DiskSize, out double theSize, out string theUnit)); }
+            public override string ToString() { return string.Format("PhysicalDrive{0} ({1})", DriveNumber, GetAsBestFitSizeUnit(DiskGeometryEx.DiskSize, out double theSize, out string theUnit)); }
 
             public List<PartitionInfo> Partitions { get; set; } = new List<PartitionInfo>();
 

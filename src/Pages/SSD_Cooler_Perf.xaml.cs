@@ -23,7 +23,7 @@ namespace VelocityX.Pages
         /// 0 auto, 1 full speed, 2 manual. It stays 0 when the mode reports fail.
         /// </summary>
         private int fanstatus;
-        public DispatcherTimer timer1 = new ();
+        public DispatcherTimer perfTimer = new ();
 
         /// <summary>
         /// points[1..5] are the five dot centers in chart pixels with Y upward. points[0] and
@@ -151,7 +151,7 @@ namespace VelocityX.Pages
                                 for (int i = 2; i < buffer.Length; i += 2)
                                 {
                                     int idx = (i / 2) - 1;
-                                    this.tuningTemPoint[idx] = (int)buffer[i];
+                                    this.tuningTemPoint[idx] = buffer[i];
                                     // The temperature byte indexes the 101-entry fanDuty table, so
                                     // it must be 0–100.
                                     this.fanDuty[this.tuningTemPoint[idx]] = buffer[i + 1];
@@ -263,15 +263,15 @@ namespace VelocityX.Pages
 
         /// <summary>
         /// Stops the timer and detaches the handler so ticks no longer reach this page after
-        /// unload. timer1 is null afterwards.
+        /// unload. perfTimer is null afterwards.
         /// </summary>
         public void Timers_Cleanup()
         {
-            if (this.timer1 != null)
+            if (this.perfTimer != null)
             {
-                this.timer1.Stop();
-                this.timer1.Tick -= Perf_TimerTick;
-                this.timer1 = null;
+                this.perfTimer.Stop();
+                this.perfTimer.Tick -= Perf_TimerTick;
+                this.perfTimer = null;
             }
         }
 
@@ -971,9 +971,9 @@ namespace VelocityX.Pages
                 }
             }
 
-            this.timer1.Tick += new EventHandler(Perf_TimerTick);
-            this.timer1.Interval = TimeSpan.FromSeconds(1);
-            this.timer1.Start();
+            this.perfTimer.Tick += Perf_TimerTick;
+            this.perfTimer.Interval = TimeSpan.FromSeconds(1);
+            this.perfTimer.Start();
 
             this.rpm2percentORpercent2rpm();
         }

@@ -1,14 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using Microsoft.VisualBasic;
-using Microsoft.Win32;
-using System.Windows;
-using VelocityX.Class;
-using static System.Net.Mime.MediaTypeNames;
-using System.Windows.Media.Animation;
-using System.Windows.Threading;
 using System.Windows.Media;
-using System.Windows.Resources;
-using System.Text.Json;
 
 namespace VelocityX.Pages
 {

@@ -62,7 +62,7 @@ namespace VelocityX.Pages
             // while the rest still update.
             try
             {
-                DiskInfoHelper.GetAsBestFitSizeUnit(driveInfos[target].DiskGeoMetryEx.DiskSize, out double size, out string unit);
+                DiskInfoHelper.GetAsBestFitSizeUnit(driveInfos[target].DiskGeometryEx.DiskSize, out double size, out string unit);
                 tb_DiskSize.Text = size.ToString("F2");
                 tb_DiskSizeUnit.Text = unit;
             }
@@ -160,11 +160,11 @@ namespace VelocityX.Pages
                 // Partitions narrower than 88 px at true scale get a fixed 88 px. Their length
                 // leaves totalLength so the rest share what is left.
                 int MinWidthCount = 0;
-                double totalLength = driveInfos[target].DiskGeoMetryEx.DiskSize;
+                double totalLength = driveInfos[target].DiskGeometryEx.DiskSize;
                 for (int i = 0;i < driveInfos[target].Partitions.Count;i++)
                 {
                     // Example: a 600 px panel makes the cut-off 88/600, about 14.7% of the disk.
-                    if((double)driveInfos[target].Partitions[i].Partition.PartitionLength / driveInfos[target].DiskGeoMetryEx.DiskSize < 88.0 / stackpanel_DiskPartitions.Width)
+                    if((double)driveInfos[target].Partitions[i].Partition.PartitionLength / driveInfos[target].DiskGeometryEx.DiskSize < 88.0 / stackpanel_DiskPartitions.Width)
                     {
                         MinWidthCount++;
                         totalLength = totalLength - driveInfos[target].Partitions[i].Partition.PartitionLength;
@@ -183,7 +183,7 @@ namespace VelocityX.Pages
                     }
                     // This test must match the first loop, or MinWidthCount and totalLength no
                     // longer agree with the widths drawn here.
-                    if ((double)thePartitionInfo.Partition.PartitionLength / driveInfos[target].DiskGeoMetryEx.DiskSize < 88.0 / stackpanel_DiskPartitions.Width)
+                    if ((double)thePartitionInfo.Partition.PartitionLength / driveInfos[target].DiskGeometryEx.DiskSize < 88.0 / stackpanel_DiskPartitions.Width)
                     {
                         theNewPartition.Width = 88.0;
                     }
